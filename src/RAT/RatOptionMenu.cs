@@ -2,10 +2,6 @@ using SystemAlias = global::System;
 using Vnml;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Vnml.View;
-using Vnml.Script;
-using NovelFadeMaker;
-using abpbUtility;
 using UnityEngine;
 
 namespace RAT

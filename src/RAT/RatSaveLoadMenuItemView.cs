@@ -4,10 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.IO;
 using System;
-using Vnml.View;
-using Vnml.Script;
-using NovelFadeMaker;
-using abpbUtility;
 using UnityEngine;
 
 namespace RAT

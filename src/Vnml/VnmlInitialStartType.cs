@@ -3,7 +3,7 @@ namespace Vnml {
         /// <summary>
         /// ノベルからスタートします
         /// </summary>
-        Novel,
+        LabelStart,
         /// <summary>
         /// 指定されたシーンからスタートします
         /// </summary>
