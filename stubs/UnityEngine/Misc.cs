@@ -1,0 +1,645 @@
+// A plain stand-in for the Unity engine: assets, audio, animator, camera, colliders, input, application, screen and attributes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace UnityEngine
+{
+    #region attributes
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public RangeAttribute(float min, float max) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TextAreaAttribute : Attribute
+    {
+    }
+
+    /// <summary>AddComponent adds the required component first when it is missing.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type m_Type;
+        public RequireComponent(Type requiredComponent) { m_Type = requiredComponent; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteInEditMode : Attribute
+    {
+    }
+
+    /// <summary>Static methods marked so run once, after the first scene has loaded.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+    {
+    }
+    #endregion
+
+    #region assets
+    /// <summary>A blank placeholder texture; LoadImage reads a PNG's width and height.</summary>
+    public class Texture : Object
+    {
+        internal int m_Width;
+        internal int m_Height;
+
+        public int width { get { return m_Width; } }
+        public int height { get { return m_Height; } }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            m_Width = width;
+            m_Height = height;
+        }
+
+        public bool LoadImage(byte[] data)
+        {
+            if (!ImageFiles.TryReadPngSize(data, out int w, out int h)) return false;
+            m_Width = w;
+            m_Height = h;
+            return true;
+        }
+    }
+
+    /// <summary>A sprite with a name and no pixels.</summary>
+    public sealed class Sprite : Object
+    {
+        internal Sprite() { }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
+    }
+
+    public class Material : Object
+    {
+        internal Material() { }
+
+        public Texture mainTexture { get; set; }
+    }
+
+    /// <summary>A blank sound; its length comes from a WAV header (data bytes / byte rate), else 0.</summary>
+    public sealed class AudioClip : Object
+    {
+        internal float m_Length;
+
+        internal AudioClip() { }
+
+        public float length { get { return m_Length; } }
+    }
+
+    /// <summary>
+    /// Resources.Load finds Resources/&lt;path&gt;.&lt;any extension&gt; beside the program and returns a blank asset named
+    /// after the path (the same object on each load); null when no such file exists.
+    /// </summary>
+    public static class Resources
+    {
+        internal static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            string key = typeof(T).FullName + "|" + path;
+            if (Host.s_Assets.TryGetValue(key, out Object cached) && cached != null) return (T)cached;
+            string file = FindFile(path);
+            if (file == null) return null;
+            T asset = MakeAsset(typeof(T), path, file) as T;
+            if (asset != null) Host.s_Assets[key] = asset;
+            return asset;
+        }
+
+        private static string FindFile(string _path)
+        {
+            string relative = _path.Replace('\\', '/').Trim('/');
+            string directory = Path.Combine(Root, Path.GetDirectoryName(relative) ?? string.Empty);
+            string stem = Path.GetFileName(relative);
+            if (!Directory.Exists(directory)) return null;
+            string bare = null;
+            foreach (string file in Directory.EnumerateFiles(directory))
+            {
+                string fileName = Path.GetFileName(file);
+                if (fileName.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                if (Path.GetFileNameWithoutExtension(fileName) == stem && fileName != stem) return file;
+                if (fileName == stem) bare = file;
+            }
+            return bare;
+        }
+
+        /// <summary>A blank asset of the type named after the path; textures read a PNG's size, clips a WAV's length.</summary>
+        private static Object MakeAsset(Type _type, string _path, string _file)
+        {
+            if (_type == typeof(GameObject)) return Host.Prefab(_path);
+            if (typeof(Component).IsAssignableFrom(_type)) return null;
+            if (_type == typeof(Texture) || _type == typeof(Texture2D)) return LoadTexture(_path, _file);
+            if (_type == typeof(Sprite)) return new Sprite { m_Name = _path };
+            if (_type == typeof(AudioClip)) return new AudioClip { m_Name = _path, m_Length = AudioFiles.WavLength(_file) };
+            if (typeof(ScriptableObject).IsAssignableFrom(_type))
+            {
+                ScriptableObject so = ScriptableObject.CreateInstance(_type);
+                so.m_Name = _path;
+                return so;
+            }
+            if (_type.IsAbstract) return null;
+            Object blank = (Object)Activator.CreateInstance(_type, true);
+            blank.m_Name = _path;
+            return blank;
+        }
+
+        private static Texture2D LoadTexture(string _path, string _file)
+        {
+            Texture2D texture = new Texture2D(1, 1) { m_Name = _path };
+            byte[] head = new byte[32];
+            using (FileStream stream = File.OpenRead(_file))
+            {
+                int read = stream.Read(head, 0, head.Length);
+                if (read < head.Length) Array.Resize(ref head, read);
+            }
+            texture.LoadImage(head);
+            return texture;
+        }
+
+        /// <summary>Every object of the loaded scenes of that type, inactive ones included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            List<Object> found = Host.FindObjectsOfType(typeof(T), true);
+            T[] result = new T[found.Count];
+            for (int i = 0; i < result.Length; ++i) result[i] = (T)found[i];
+            return result;
+        }
+    }
+
+    internal static class AudioFiles
+    {
+        /// <summary>Seconds of a WAV file (data chunk bytes / byte rate); 0 when it is not a WAV.</summary>
+        internal static float WavLength(string _file)
+        {
+            try
+            {
+                using (BinaryReader reader = new BinaryReader(File.OpenRead(_file)))
+                {
+                    if (reader.BaseStream.Length < 12) return 0f;
+                    if (Encoding.ASCII.GetString(reader.ReadBytes(4)) != "RIFF") return 0f;
+                    reader.ReadUInt32();
+                    if (Encoding.ASCII.GetString(reader.ReadBytes(4)) != "WAVE") return 0f;
+                    uint byteRate = 0;
+                    while (reader.BaseStream.Position + 8 <= reader.BaseStream.Length)
+                    {
+                        string id = Encoding.ASCII.GetString(reader.ReadBytes(4));
+                        uint size = reader.ReadUInt32();
+                        long next = reader.BaseStream.Position + size + (size & 1);
+                        if (id == "fmt " && size >= 12)
+                        {
+                            reader.ReadUInt16();
+                            reader.ReadUInt16();
+                            reader.ReadUInt32();
+                            byteRate = reader.ReadUInt32();
+                        }
+                        else if (id == "data")
+                        {
+                            return byteRate > 0 ? (float)size / byteRate : 0f;
+                        }
+                        reader.BaseStream.Position = next;
+                    }
+                }
+            }
+            catch (IOException)
+            {
+            }
+            return 0f;
+        }
+    }
+
+    internal static class ImageFiles
+    {
+        private static readonly byte[] s_Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+        private static uint[] s_CrcTable;
+
+        internal static bool TryReadPngSize(byte[] _data, out int _width, out int _height)
+        {
+            _width = _height = 0;
+            if (_data == null || _data.Length < 24) return false;
+            for (int i = 0; i < 8; ++i)
+            {
+                if (_data[i] != s_Signature[i]) return false;
+            }
+            if (_data[12] != 'I' || _data[13] != 'H' || _data[14] != 'D' || _data[15] != 'R') return false;
+            _width = (_data[16] << 24) | (_data[17] << 16) | (_data[18] << 8) | _data[19];
+            _height = (_data[20] << 24) | (_data[21] << 16) | (_data[22] << 8) | _data[23];
+            return true;
+        }
+
+        /// <summary>Writes a valid black PNG of the given size.</summary>
+        internal static void WriteBlankPng(string _path, int _width, int _height)
+        {
+            string directory = Path.GetDirectoryName(Path.GetFullPath(_path));
+            if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
+            using (FileStream file = File.Create(_path))
+            {
+                file.Write(s_Signature, 0, s_Signature.Length);
+                byte[] header = new byte[13];
+                WriteBigEndian(header, 0, (uint)_width);
+                WriteBigEndian(header, 4, (uint)_height);
+                header[8] = 8;
+                header[9] = 2;
+                WriteChunk(file, "IHDR", header);
+                using (MemoryStream compressed = new MemoryStream())
+                {
+                    using (ZLibStream zlib = new ZLibStream(compressed, CompressionLevel.Optimal, true))
+                    {
+                        byte[] row = new byte[_width * 3 + 1];
+                        for (int y = 0; y < _height; ++y) zlib.Write(row, 0, row.Length);
+                    }
+                    WriteChunk(file, "IDAT", compressed.ToArray());
+                }
+                WriteChunk(file, "IEND", new byte[0]);
+            }
+        }
+
+        private static void WriteChunk(Stream _stream, string _type, byte[] _data)
+        {
+            byte[] length = new byte[4];
+            WriteBigEndian(length, 0, (uint)_data.Length);
+            _stream.Write(length, 0, 4);
+            byte[] typeBytes = Encoding.ASCII.GetBytes(_type);
+            _stream.Write(typeBytes, 0, 4);
+            _stream.Write(_data, 0, _data.Length);
+            uint crc = Crc(Crc(0xFFFFFFFFu, typeBytes), _data) ^ 0xFFFFFFFFu;
+            byte[] crcBytes = new byte[4];
+            WriteBigEndian(crcBytes, 0, crc);
+            _stream.Write(crcBytes, 0, 4);
+        }
+
+        private static uint Crc(uint _crc, byte[] _data)
+        {
+            if (s_CrcTable == null)
+            {
+                uint[] table = new uint[256];
+                for (uint n = 0; n < 256; ++n)
+                {
+                    uint c = n;
+                    for (int k = 0; k < 8; ++k) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                    table[n] = c;
+                }
+                s_CrcTable = table;
+            }
+            foreach (byte b in _data) _crc = s_CrcTable[(_crc ^ b) & 0xFF] ^ (_crc >> 8);
+            return _crc;
+        }
+
+        private static void WriteBigEndian(byte[] _buffer, int _offset, uint _value)
+        {
+            _buffer[_offset] = (byte)(_value >> 24);
+            _buffer[_offset + 1] = (byte)(_value >> 16);
+            _buffer[_offset + 2] = (byte)(_value >> 8);
+            _buffer[_offset + 3] = (byte)_value;
+        }
+    }
+    #endregion
+
+    #region audio and animation
+    /// <summary>Plays nothing; isPlaying holds for the clip's length (or until Stop; Pause suspends it).</summary>
+    public sealed class AudioSource : Behaviour
+    {
+        [SerializeField] private AudioClip m_Clip;
+        [SerializeField] private float m_Volume = 1f;
+        [SerializeField] private bool m_Loop;
+        private bool m_Playing;
+        private bool m_Paused;
+        private float m_Time;
+        private float m_OneShotLeft;
+        private bool m_OneShot;
+
+        public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
+        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
+        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+        public bool isPlaying { get { return !m_Paused && (m_Playing || m_OneShot); } }
+
+        public void Play()
+        {
+            if (m_Clip == null) return;
+            m_Playing = true;
+            m_Paused = false;
+            m_Time = 0f;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            if (clip == null) return;
+            m_OneShot = true;
+            m_OneShotLeft = Math.Max(m_OneShotLeft, clip.length);
+        }
+
+        public void Stop()
+        {
+            m_Playing = false;
+            m_Paused = false;
+            m_OneShot = false;
+            m_OneShotLeft = 0f;
+            m_Time = 0f;
+        }
+
+        public void Pause() { m_Paused = true; }
+        public void UnPause() { m_Paused = false; }
+
+        internal override void OnHostTick(float _deltaTime)
+        {
+            if (m_Paused) return;
+            float step = Time.unscaledDeltaTime;
+            if (m_Playing)
+            {
+                m_Time += step;
+                float length = m_Clip == null ? 0f : m_Clip.length;
+                if (m_Time >= length)
+                {
+                    if (m_Loop && length > 0f) m_Time %= length;
+                    else if (!m_Loop) m_Playing = false;
+                }
+            }
+            if (m_OneShot)
+            {
+                m_OneShotLeft -= step;
+                if (m_OneShotLeft <= 0f)
+                {
+                    m_OneShot = false;
+                    m_OneShotLeft = 0f;
+                }
+            }
+        }
+    }
+
+    /// <summary>The state of an animator layer; each state lasts 1 s.</summary>
+    public struct AnimatorStateInfo
+    {
+        private readonly float m_NormalizedTime;
+
+        internal AnimatorStateInfo(float _normalizedTime) { m_NormalizedTime = _normalizedTime; }
+
+        public float normalizedTime { get { return m_NormalizedTime; } }
+    }
+
+    /// <summary>Plays no animation: normalizedTime grows by deltaTime over a 1 s state and restarts on Play and on activation.</summary>
+    public sealed class Animator : Behaviour
+    {
+        private double m_NormalizedTime;
+
+        /// <summary>Restarts: normalizedTime back to 0 (the state's name is not kept).</summary>
+        public void Play(string stateName) { m_NormalizedTime = 0; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo((float)m_NormalizedTime); }
+
+        internal override void OnHostEnabled() { m_NormalizedTime = 0; }
+        internal override void OnHostTick(float _deltaTime) { m_NormalizedTime += _deltaTime; }
+    }
+    #endregion
+
+    #region camera and physics
+    /// <summary>A camera that renders nothing; Camera.main is the active camera tagged "MainCamera".</summary>
+    public sealed class Camera : Behaviour
+    {
+        private const float FieldOfView = 60f;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (GameObject go in Host.s_Objects)
+                {
+                    if (!Host.CanRun(go) || !go.activeInHierarchy || go.tag != "MainCamera") continue;
+                    Camera camera = go.GetComponent<Camera>();
+                    if (camera != null && camera.m_Enabled) return camera;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>A pinhole projection (60 degrees high) onto the screen: pixels, origin bottom-left, z = depth.</summary>
+        internal Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float half = Screen.height * 0.5f;
+            float focal = half / (float)Math.Tan(FieldOfView * 0.5f * Mathf.Deg2Rad);
+            float depth = Math.Abs(local.z) < 1E-05f ? 1E-05f : local.z;
+            return new Vector3(Screen.width * 0.5f + local.x / depth * focal, half + local.y / depth * focal, local.z);
+        }
+    }
+
+    /// <summary>An axis-aligned box (center and size around the object's position) for trigger checks.</summary>
+    public class Collider : Behaviour
+    {
+        [SerializeField] private Vector3 m_Center = Vector3.zero;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+        [SerializeField] private bool m_IsTrigger;
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
+    }
+
+    public class BoxCollider : Collider
+    {
+    }
+    #endregion
+
+    #region input
+    /// <summary>Key codes as the engine numbers them (the ones the typed input can name).</summary>
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        KeypadEnter = 271,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306
+    }
+
+    /// <summary>
+    /// Input from the typed commands: a key (or the Submit / Cancel button) is down for one frame or held; a click
+    /// makes mouse button 0 go down and up in one frame. anyKeyDown counts mouse buttons too.
+    /// </summary>
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
+        private static readonly HashSet<string> s_ButtonsDown = new HashSet<string>();
+        private static readonly HashSet<string> s_ButtonsHeld = new HashSet<string>();
+        private static bool s_Clicked;
+
+        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_ButtonsDown.Count > 0 || s_Clicked; } }
+        public static bool GetKey(KeyCode key) { return s_KeysDown.Contains(key) || s_KeysHeld.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
+        public static bool GetButtonDown(string buttonName) { return s_ButtonsDown.Contains(buttonName); }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && s_Clicked; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && s_Clicked; }
+
+        /// <summary>"Submit", "Cancel" or a KeyCode name; Return, KeypadEnter and Space also press Submit, Escape Cancel.</summary>
+        internal static bool TryParse(string _name, out KeyCode _key, out string _button)
+        {
+            _key = KeyCode.None;
+            _button = null;
+            if (string.IsNullOrEmpty(_name)) return false;
+            if (string.Equals(_name, "Submit", StringComparison.OrdinalIgnoreCase))
+            {
+                _button = "Submit";
+                _key = KeyCode.Return;
+                return true;
+            }
+            if (string.Equals(_name, "Cancel", StringComparison.OrdinalIgnoreCase))
+            {
+                _button = "Cancel";
+                _key = KeyCode.Escape;
+                return true;
+            }
+            if (!Enum.TryParse(_name, true, out _key) || !Enum.IsDefined(typeof(KeyCode), _key) || _key == KeyCode.None) return false;
+            if (_key == KeyCode.Return || _key == KeyCode.KeypadEnter || _key == KeyCode.Space) _button = "Submit";
+            else if (_key == KeyCode.Escape) _button = "Cancel";
+            return true;
+        }
+
+        internal static void Press(KeyCode _key, string _button, bool _hold)
+        {
+            s_KeysDown.Add(_key);
+            if (_button != null) s_ButtonsDown.Add(_button);
+            if (_hold)
+            {
+                s_KeysHeld.Add(_key);
+                if (_button != null) s_ButtonsHeld.Add(_button);
+            }
+        }
+
+        internal static void ClearDown()
+        {
+            s_KeysDown.Clear();
+            s_ButtonsDown.Clear();
+        }
+
+        internal static void Release()
+        {
+            s_KeysHeld.Clear();
+            s_ButtonsHeld.Clear();
+        }
+
+        internal static void Click() { s_Clicked = true; }
+
+        internal static void EndFrame()
+        {
+            ClearDown();
+            s_Clicked = false;
+        }
+
+        internal static void Reset()
+        {
+            EndFrame();
+            Release();
+        }
+    }
+    #endregion
+
+    #region application and screen
+    public static class Application
+    {
+        public static bool isPlaying { get { return true; } }
+
+        /// <summary>Host.persistentDataPath, created on demand.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Host.persistentDataPath;
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+
+        /// <summary>Ends the host's typed-input loop.</summary>
+        public static void Quit() { Host.s_Quit = true; }
+    }
+
+    /// <summary>The screen: 1280x720 unless SetResolution changes it.</summary>
+    public static class Screen
+    {
+        private static int s_Width;
+        private static int s_Height;
+
+        public static int width { get { return s_Width; } }
+        public static int height { get { return s_Height; } }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            s_Width = width;
+            s_Height = height;
+        }
+
+        internal static void Reset()
+        {
+            s_Width = 1280;
+            s_Height = 720;
+        }
+    }
+
+    public static class ScreenCapture
+    {
+        /// <summary>Writes a blank (black) PNG of the screen's size to the file at once.</summary>
+        public static void CaptureScreenshot(string filename) { ImageFiles.WriteBlankPng(filename, Screen.width, Screen.height); }
+    }
+    #endregion
+}
+
+namespace UnityEngine.Networking
+{
+    /// <summary>Reads a local file (a path or a file:// URL) at once; isDone is always true.</summary>
+    public class UnityWebRequest
+    {
+        public bool isDone { get { return true; } }
+        public DownloadHandler downloadHandler { get; private set; }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            string path = uri ?? string.Empty;
+            if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) path = Uri.UnescapeDataString(path.Substring(7));
+            byte[] data = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
+            return new UnityWebRequest { downloadHandler = new DownloadHandler(data) };
+        }
+    }
+
+    public class DownloadHandler
+    {
+        private readonly byte[] m_Data;
+
+        internal DownloadHandler(byte[] _data) { m_Data = _data; }
+
+        public string text { get { return Encoding.UTF8.GetString(m_Data); } }
+    }
+}
