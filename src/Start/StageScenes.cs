@@ -17,7 +17,7 @@ public static class StageScenes
         public int enemyHp;         // stats of the unit the forts produce
         public float enemyAttack;
         public float enemyDefense;
-        public int enemyCost;       // enemy forts gain 1.5 points a second, so one unit every cost/1.5 s
+        public int enemyCost;       // an enemy fort gains 1.5 points a second: one unit every cost/1.5 s
         public bool walls;
         public string next;         // nextStageSceneName
 
@@ -34,24 +34,28 @@ public static class StageScenes
         }
     }
 
-    /// <summary>Per-stage data, index = stage - 1 (Stage8's row is unused: it has no battle).</summary>
+    /// <summary>
+    /// Per-stage data, index = stage - 1. A battle lasts about fortHp * cost / 1.5 seconds (the
+    /// last unit a fort produces ends it when nothing else is left). Stage7's first visit has no
+    /// party: Arisia's fort wins it with rank-ups and her skill.
+    /// </summary>
     private static readonly StageData[] stages =
     {
-        new StageData(1, 5, 30, 10, 2, 8, false, "Stage2"),
-        new StageData(1, 6, 32, 10, 2, 8, false, "Stage3"),
-        new StageData(2, 5, 34, 11, 2, 8, true, "Stage4"),
-        new StageData(2, 6, 36, 11, 3, 8, false, "Stage5"),
-        new StageData(2, 6, 38, 12, 3, 8, true, "Stage6"),
-        new StageData(3, 5, 40, 12, 3, 8, false, "Stage7"),
-        new StageData(1, 5, 40, 12, 2, 8, false, "Stage8"),
-        new StageData(0, 0, 0, 0, 0, 0, false, "Stage9"),
-        new StageData(2, 7, 44, 13, 3, 8, true, "Stage10"),
-        new StageData(3, 6, 46, 13, 4, 8, false, "Stage11"),
-        new StageData(3, 6, 48, 14, 4, 8, true, "Stage12"),
-        new StageData(3, 7, 50, 14, 4, 8, false, "Stage13"),
-        new StageData(2, 8, 52, 15, 4, 8, true, "Stage14"),
-        new StageData(3, 7, 54, 15, 5, 8, false, "Stage15"),
-        new StageData(4, 6, 56, 16, 5, 8, true, "Title"),
+        new StageData(1, 6, 30, 10, 2, 15, false, "Stage2"),
+        new StageData(1, 6, 32, 11, 2, 15, false, "Stage3"),
+        new StageData(2, 6, 34, 11, 2, 15, true, "Stage4"),
+        new StageData(2, 7, 36, 12, 3, 15, false, "Stage5"),
+        new StageData(2, 7, 38, 12, 3, 15, true, "Stage6"),
+        new StageData(3, 6, 40, 13, 3, 15, false, "Stage7"),
+        new StageData(1, 6, 40, 12, 2, 15, false, "Stage8"),
+        default(StageData),    // Stage8: story only
+        new StageData(2, 8, 44, 13, 3, 15, true, "Stage10"),
+        new StageData(3, 7, 46, 14, 4, 15, false, "Stage11"),
+        new StageData(3, 8, 48, 14, 4, 15, true, "Stage12"),
+        new StageData(3, 8, 50, 15, 4, 18, false, "Stage13"),
+        new StageData(2, 9, 52, 14, 5, 18, true, "Stage14"),
+        new StageData(3, 9, 54, 14, 5, 18, false, "Stage15"),
+        new StageData(4, 10, 60, 16, 5, 18, true, "Title"),
     };
 
     /// <summary>Enemy fort positions by fort count (index = count - 1).</summary>
@@ -163,6 +167,7 @@ public static class StageScenes
             Stats(enemyFort, "敵の砦", _data.fortHp, 0, 5, 0, 0, 0, 1.0f, 0);
             Enemy(enemyFort);
             enemyFort.productionUnit = enemy;
+            enemyFort.maxResourcePoint = _data.enemyCost;
         }
 
         // Sortie buttons along the bottom; the final forms sit in the bottom menu so they show with it.

@@ -68,7 +68,7 @@ namespace UnityEngine
             get
             {
                 if (!string.IsNullOrEmpty(s_PersistentDataPath)) return s_PersistentDataPath;
-                string root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
                 if (string.IsNullOrEmpty(root)) root = Path.GetTempPath();
                 return Path.Combine(root, "TowerNovel");
             }
