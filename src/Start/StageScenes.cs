@@ -273,7 +273,8 @@ public static class StageScenes
         unit.healer = _hero.healer;
         unit.infight = true;
         unit.infight_march = true;
-        prefab.AddComponent<DragUnitButton>().dragObject = prefab;
+        // The pointer marker follows a drag; the hero moves only when dropped in the area.
+        prefab.AddComponent<DragUnitButton>().dragObject = prefab.transform.Find("Image/Maker").gameObject;
 
         GameObject button = Ui.Node("Sortie" + _hero.key, _parent, _x, 60, 110, 100);
         button.AddComponent<Button>();
