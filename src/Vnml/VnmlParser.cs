@@ -64,15 +64,8 @@ namespace Vnml
             }
 
             XElement root = doc.Root;
-            currentLine = LineOf(root);
-            if ( root.Name.LocalName != "Vnml" )
-            {
-                LogError("VnmlErrorRootNotVnml", root.Name.LocalName);
-                return script;
-            }
             foreach ( var attr in root.Attributes() ) { if ( !attr.IsNamespaceDeclaration ) SetSetting(script, attr); }
 
-            var lines = new List<int>();
             foreach ( var element in root.Elements() )
             {
                 currentLine = LineOf(element);
@@ -86,10 +79,7 @@ namespace Vnml
                 string[] args;
                 if ( ReadArgs(command, element, out args) ) command.Parse(this);
                 script.commands.Add(new VnmlRuntimeScript.Command() { commandName = command.GetCommandName(), args = args });
-                lines.Add(currentLine);
             }
-
-            CheckLabels(script, lines);
             return script;
         }
 
@@ -138,13 +128,7 @@ namespace Vnml
             else if ( type == typeof(AudioClip) )
             {
                 if ( string.IsNullOrEmpty(text) ) return;
-                AudioClip clip = Resources.Load<AudioClip>(text);
-                if ( clip != null ) field.SetValue(_script, clip);
-                else LogError("VnmlErrorResourceNotFound", text);
-            }
-            else
-            {
-                LogError("VnmlErrorUnknownArg", "Vnml", name);
+                field.SetValue(_script, Resources.Load<AudioClip>(text));
             }
         }
 
@@ -163,12 +147,7 @@ namespace Vnml
             {
                 if ( attr.IsNamespaceDeclaration ) continue;
                 int index = IndexOfArg(defs, attr.Name.LocalName);
-                if ( index < 0 )
-                {
-                    LogError("VnmlErrorUnknownArg", name, attr.Name.LocalName);
-                    ok = false;
-                    continue;
-                }
+                if ( index < 0 ) continue;
                 _args[index] = defs[index].type is VnmlArgTypeKeyword ? KeywordText(attr.Value) : attr.Value;
             }
 
@@ -205,31 +184,6 @@ namespace Vnml
             string value = _value.Trim();
             if ( value.Length == 0 ) return "true";
             return value.ToLowerInvariant() == "false" ? string.Empty : value;
-        }
-
-        /// <summary>
-        /// ラベルの重複と、Jump・Choice の飛び先のラベルの有無の確認
-        /// </summary>
-        private void CheckLabels(VnmlRuntimeScript _script, List<int> _lines)
-        {
-            var labels = new HashSet<string>();
-            for ( int i = 0; i < _script.commands.Count; i++ )
-            {
-                VnmlCommand command = engine.FindCommand(_script.commands[i].commandName);
-                if ( !(command is VnmlCmdLabel) ) continue;
-                string label = command.GetArgText(_script.commands[i], "Name");
-                currentLine = _lines[i];
-                if ( label.Length > 0 && !labels.Add(label) ) LogError("VnmlErrorDuplicateLabel", label);
-            }
-
-            for ( int i = 0; i < _script.commands.Count; i++ )
-            {
-                VnmlCommand command = engine.FindCommand(_script.commands[i].commandName);
-                if ( !(command is VnmlCmdJump) && !(command is VnmlCmdChoice) ) continue;
-                string label = command.GetArgText(_script.commands[i], "Label");
-                currentLine = _lines[i];
-                if ( label.Length > 0 && !labels.Contains(label) ) LogError("VnmlErrorUnknownLabel", label);
-            }
         }
 
         #endregion
