@@ -313,8 +313,9 @@ public class NovelTests : PlayTest
         string vnml = Vnml("<Bg Name='castle'/><Sprite Name='flag' Z='2'/><Sprite Name='banner' Z='1'/><Flag Name='f' Value='7'/><Text>one</Text><Choice Caption='c' Label='L'/><Label Name='L'/><Text>two</Text><End/>");
         Boot(vnml);
         Run("click Start", "wait 1", "key Submit", "wait 0.5", "click NovelSave", "wait 1", "click SaveSlot1");
-        Boot(vnml);
-        Run("click Load", "wait 1", "click SaveSlot1", "wait 1");
+        // Read on to "two", then load: the page that was showing goes.
+        Run("click SaveBack", "wait 1", "click Choice1", "wait 1", "click NovelLoad", "wait 1", "click SaveSlot1", "wait 1");
+        Assert.Equal("", Msg);
         string s = Show();
         Assert.Contains("BackGround: Bg/castle", s);
         Assert.Contains("Choice1/Label: c", s);

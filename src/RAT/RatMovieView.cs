@@ -18,9 +18,6 @@ namespace RAT
         [SerializeField]
         private float duration = 2f;
 
-        /// <summary>name of the movie playing (empty when none)</summary>
-        public string movieName { get; private set; }
-
         private Action onEnd;
         private float startTime;
 
@@ -39,7 +36,6 @@ namespace RAT
             if (Resources.Load<UnityEngine.Object>("Movie/" + _name) == null)
                 return false;
 
-            movieName = _name;
             onEnd = _onEnd;
             startTime = Time.time;
             gameObject.SetActive(true);
@@ -51,7 +47,6 @@ namespace RAT
         /// </summary>
         public void Stop()
         {
-            movieName = string.Empty;
             onEnd = null;
             gameObject.SetActive(false);
         }

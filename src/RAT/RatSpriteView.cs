@@ -11,14 +11,6 @@ namespace RAT
     /// </summary>
     public class RatSpriteView : MonoBehaviour
     {
-        #region fields
-
-        /// <summary>template of a picture object (optional; with an Image); a new Image object when none</summary>
-        [SerializeField]
-        private GameObject original;
-
-        #endregion
-
         #region methods
 
         /// <summary>
@@ -37,17 +29,9 @@ namespace RAT
             GameObject obj = Find(_name);
             if (obj == null)
             {
-                if (original != null)
-                {
-                    obj = Instantiate(original, layer.transform);
-                }
-                else
-                {
-                    obj = new GameObject(_name, typeof(RectTransform));
-                    obj.AddComponent<Image>();
-                    obj.transform.SetParent(layer.transform, false);
-                }
-                obj.name = _name;
+                obj = new GameObject(_name, typeof(RectTransform));
+                obj.AddComponent<Image>();
+                obj.transform.SetParent(layer.transform, false);
             }
             else if (obj.transform.parent != layer.transform)
             {
@@ -91,7 +75,7 @@ namespace RAT
             for (int i = _layer.transform.childCount - 1; i >= 0; --i)
             {
                 GameObject obj = _layer.transform.GetChild(i).gameObject;
-                if (obj != original && obj.activeSelf)
+                if (obj.activeSelf)
                     Remove(obj);
             }
         }
@@ -114,7 +98,7 @@ namespace RAT
             {
                 GameObject obj = _layer.transform.GetChild(i).gameObject;
                 // removed objects stay inactive until the end of the frame
-                if (obj != original && obj.activeSelf && obj.name == _name)
+                if (obj.activeSelf && obj.name == _name)
                     return obj;
             }
             return null;

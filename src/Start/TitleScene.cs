@@ -47,8 +47,6 @@ public static class TitleScene
         player.tutorialGuide = guide.AddComponent<RatTutorialGuide>();
         RatFocusShadow shadow = Ui.Node("TutorialShadow", guide.transform, 640, 360, 1280, 720).AddComponent<RatFocusShadow>();
         GameObject frame = Ui.Node("TutorialFrame", guide.transform, 640, 360, 200, 100);
-        shadow.baseObj = guide;
-        shadow.focusObj = frame;
         Host.Set(player.tutorialGuide, "shadow", shadow);
         Host.Set(player.tutorialGuide, "frame", frame.GetComponent<RectTransform>());
         guide.SetActive(false);

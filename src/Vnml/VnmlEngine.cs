@@ -32,7 +32,6 @@ namespace Vnml
         {
             int index = commands.FindIndex(c => string.Equals(c.GetCommandName(), _command.GetCommandName(), StringComparison.OrdinalIgnoreCase));
             if ( index >= 0 ) commands[index] = _command; else commands.Add(_command);
-            if ( runtimeScript != null ) _command.LoadRuntimeScript(runtimeScript);
         }
 
         /// <summary>

@@ -161,7 +161,7 @@ namespace Vnml
         {
             ClearScreen();
             textLogs.Clear();
-            if ( engine != null && engine.GetCommand<VnmlCmdFlag>() != null ) engine.GetCommand<VnmlCmdFlag>().ClearValues();
+            engine.GetCommand<VnmlCmdFlag>().ClearValues();
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace Vnml
             {
                 writer.Write(SaveDataVersion);
                 writer.Write(position);
-                (engine.GetCommand<VnmlCmdFlag>() ?? new VnmlCmdFlag()).WriteValues(writer);
+                engine.GetCommand<VnmlCmdFlag>().WriteValues(writer);
 
                 bool hasMessage = state == State.Typing || state == State.WaitRead;
                 writer.Write(hasMessage);
@@ -327,6 +327,7 @@ namespace Vnml
         public void LoadSaveData(byte[] _data)
         {
             End();
+            ClearScreen();
             KillTasks();
             textLogs.Clear();
             skipBlocked = false;
@@ -335,7 +336,7 @@ namespace Vnml
             {
                 int version = reader.ReadInt32();
                 position = reader.ReadInt32();
-                (engine.GetCommand<VnmlCmdFlag>() ?? new VnmlCmdFlag()).ReadValues(reader);
+                engine.GetCommand<VnmlCmdFlag>().ReadValues(reader);
 
                 if ( reader.ReadBoolean() )
                 {
@@ -456,9 +457,6 @@ namespace Vnml
 
         /// <summary>オートモードの1文字あたりの追加待ち時間（秒、autoPageWaitScale 倍）</summary>
         private const float AutoPageWaitPerChar = 0.05f;
-
-        /// <summary>1回の更新で実行するコマンドの上限（無限ループ対策）</summary>
-        private const int MaxCommandsPerUpdate = 10000;
 
         /// <summary>VNMLエンジン</summary>
         private VnmlEngine engine;
@@ -616,7 +614,7 @@ namespace Vnml
         /// <summary>待ち状態になるまでコマンドを実行</summary>
         private void RunCommands()
         {
-            for ( int n = 0; n < MaxCommandsPerUpdate; n++ )
+            while ( true )
             {
                 if ( !isPlaying || !isStarted || isPaused || waitTime > 0f || state != State.None ) return;
 
