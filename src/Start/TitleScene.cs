@@ -306,7 +306,7 @@ public static class TitleScene
 
 /// <summary>
 /// Names the choice clones under its object "Choice1", "Choice2", ... in order, so that typed
-/// input can click each one (RatPlayer gives every clone the template's name).
+/// input can click each one (every clone RatPlayer makes is named "ChoiceItem(Clone)").
 /// </summary>
 public class ChoiceNames : MonoBehaviour
 {

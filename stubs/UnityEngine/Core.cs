@@ -44,7 +44,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object x, Object y) { return !(x == y); }
-        public static implicit operator bool(Object exists) { return !IsNull(exists); }
 
         public override bool Equals(object other)
         {
@@ -64,13 +63,6 @@ namespace UnityEngine
 
         /// <summary>Clones the object's hierarchy under parent, keeping its local position.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Host.Instantiate(original, parent); }
-
-        /// <summary>The first component of type T on an active object of the loaded scenes.</summary>
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            List<Object> found = Host.FindObjectsOfType(typeof(T), false);
-            return found.Count > 0 ? (T)found[0] : null;
-        }
     }
     #endregion
 
@@ -161,16 +153,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> list = new List<T>();
-            foreach (Component c in m_Components)
-            {
-                if (!c.m_Destroyed && c is T t) list.Add(t);
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         /// <summary>Self first, then children depth-first; inactive objects only when includeInactive.</summary>
@@ -217,9 +199,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 
         /// <summary>Called by the host when this component becomes enabled on an active object.</summary>
         internal virtual void OnHostEnabled() { }
@@ -254,7 +233,6 @@ namespace UnityEngine
 
         /// <summary>Runs the routine to its first yield now, then a step a frame; it ends with its object.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { Host.StopAllCoroutines(this); }
     }
 
     /// <summary>A data object that lives outside scenes.</summary>
@@ -287,7 +265,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
         public Vector3 position
@@ -304,7 +281,6 @@ namespace UnityEngine
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 
@@ -366,10 +342,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// A UI transform. Its position is in screen space (origin bottom-left); rect is sizeDelta placed by the pivot;
-    /// anchoredPosition is the local position's x and y.
-    /// </summary>
+    /// <summary>A UI transform; its position is in screen space (origin bottom-left).</summary>
     public sealed class RectTransform : Transform
     {
         internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
@@ -410,13 +383,8 @@ namespace UnityEngine
     #endregion
 
     #region Coroutines
-    /// <summary>Base of the values a coroutine may yield.</summary>
-    public class YieldInstruction
-    {
-    }
-
     /// <summary>A running coroutine; it ends with its object.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
@@ -430,20 +398,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A yield value that keeps the coroutine waiting while keepWaiting holds.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
+    /// <summary>A yield value that keeps the coroutine waiting while the predicate holds.</summary>
+    public sealed class WaitWhile : IEnumerator
     {
         private readonly Func<bool> m_Predicate;
         public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return m_Predicate(); }
+        public void Reset() { }
     }
 
     #endregion
@@ -456,19 +418,17 @@ namespace UnityEngine
         internal static int s_FrameCount;
 
         public static float deltaTime { get { return Step; } }
-        public static float unscaledDeltaTime { get { return Step; } }
         public static float time { get { return (float)(s_FrameCount * (double)Step); } }
     }
     #endregion
 
     #region Debug
-    /// <summary>Log and warnings go to standard output, errors and exceptions to standard error.</summary>
+    /// <summary>Log goes to standard output, errors and exceptions to standard error.</summary>
     public static class Debug
     {
         private static string Text(object _message) { return _message == null ? "Null" : _message.ToString(); }
 
         public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
-        public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + Text(message)); }
         public static void LogError(object message) { Console.Error.WriteLine(Text(message)); }
         public static void LogException(Exception exception) { Console.Error.WriteLine(exception.ToString()); }
     }

@@ -12,11 +12,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// The host of the game: scenes registered in build order and composed by C# methods, the frame loop
-    /// (pending Starts, FixedUpdate, triggers, typed input, Update, animators and audio, coroutines, then
-    /// destroys, graphics rebuild and scene load) and the typed-input commands.
-    /// </summary>
+    /// <summary>The host of the game: scenes composed by C# methods in build order, the frame loop and the typed-input commands.</summary>
     public static class Host
     {
         #region state
@@ -62,7 +58,7 @@ namespace UnityEngine
         #endregion
 
         #region public API
-        /// <summary>The folder Application.persistentDataPath gives (set by tests; default LocalApplicationData/TowerNovel).</summary>
+        /// <summary>The folder Application.persistentDataPath gives (tests set it; default LocalApplicationData/&lt;entry assembly&gt;).</summary>
         public static string persistentDataPath
         {
             get
@@ -70,7 +66,7 @@ namespace UnityEngine
                 if (!string.IsNullOrEmpty(s_PersistentDataPath)) return s_PersistentDataPath;
                 string root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
                 if (string.IsNullOrEmpty(root)) root = Path.GetTempPath();
-                return Path.Combine(root, "TowerNovel");
+                return Path.Combine(root, Assembly.GetEntryAssembly()?.GetName().Name ?? string.Empty);
             }
             set { s_PersistentDataPath = value; }
         }
@@ -143,7 +139,7 @@ namespace UnityEngine
             return new GameObject(_name, false, PrefabScene);
         }
 
-        /// <summary>Sets a field (private [SerializeField] ones too) or property by name, as the engine's deserialiser does.</summary>
+        /// <summary>Sets a field (private [SerializeField] ones too) by name, as the engine's deserialiser does.</summary>
         public static T Set<T>(T _target, string _field, object _value)
         {
             if (_target == null) throw new ArgumentNullException(nameof(_target));
@@ -155,15 +151,6 @@ namespace UnityEngine
                 if (f != null)
                 {
                     f.SetValue(boxed, ConvertValue(_value, f.FieldType, _field));
-                    return (T)boxed;
-                }
-            }
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                PropertyInfo p = t.GetProperty(_field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (p != null && p.CanWrite)
-                {
-                    p.SetValue(boxed, ConvertValue(_value, p.PropertyType, _field));
                     return (T)boxed;
                 }
             }
@@ -230,12 +217,7 @@ namespace UnityEngine
                 Console.Out.WriteLine("click: " + _name + " is no longer active");
                 return;
             }
-            if (!TakesPointer(_go))
-            {
-                Console.Out.WriteLine("click: " + _name + " does not take clicks");
-                return;
-            }
-            PointerEventData data = new PointerEventData(null) { position = _position };
+            PointerEventData data = new PointerEventData() { position = _position };
             GameObject target = HandlerObject<IPointerClickHandler>(_go);
             if (target is null)
             {
@@ -245,19 +227,6 @@ namespace UnityEngine
             Selectable selectable = target.GetComponent<Selectable>();
             if (selectable != null && !selectable.IsInteractable()) Console.Out.WriteLine("click: " + _name + " is not interactable");
             SendHandlers<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-        }
-
-        /// <summary>False when a CanvasGroup above the object blocks raycasts.</summary>
-        private static bool TakesPointer(GameObject _go)
-        {
-            for (Transform t = _go.m_Transform; t is not null; t = t.m_Parent)
-            {
-                foreach (Component c in t.m_GameObject.m_Components)
-                {
-                    if (c is CanvasGroup group && !group.m_Destroyed && group.m_Enabled && !group.blocksRaycasts) return false;
-                }
-            }
-            return true;
         }
 
         /// <summary>The object itself or its nearest ancestor that has an active handler of type T.</summary>
@@ -332,7 +301,7 @@ namespace UnityEngine
                     Console.Out.WriteLine("drag: " + name + " has nothing to drag");
                     return;
                 }
-                PointerEventData data = new PointerEventData(null) { position = start };
+                PointerEventData data = new PointerEventData() { position = start };
                 SendHandlers<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
                 data.position = end;
                 SendHandlers<IDragHandler>(target, h => h.OnDrag(data));
@@ -611,7 +580,7 @@ namespace UnityEngine
 
         private static bool Overlap(Collider _a, Collider _b)
         {
-            Vector3 ca = _a.m_GameObject.m_Transform.position + _a.center, cb = _b.m_GameObject.m_Transform.position + _b.center;
+            Vector3 ca = _a.m_GameObject.m_Transform.position, cb = _b.m_GameObject.m_Transform.position;
             Vector3 ha = _a.size * 0.5f, hb = _b.size * 0.5f;
             return Math.Abs(ca.x - cb.x) <= Math.Abs(ha.x) + Math.Abs(hb.x)
                 && Math.Abs(ca.y - cb.y) <= Math.Abs(ha.y) + Math.Abs(hb.y)
@@ -1182,11 +1151,7 @@ namespace UnityEngine
         #endregion
 
         #region instantiate and serialized fields
-        /// <summary>
-        /// Clones the hierarchy with its components and their serialized fields (public or [SerializeField]; lists and
-        /// arrays copied), re-pointing references inside the hierarchy at their clones. With no parent the clone is a
-        /// root at the original's world position; under a parent it keeps the original's local position.
-        /// </summary>
+        /// <summary>Clones the hierarchy and its serialized fields, re-pointing references inside it at the clones.</summary>
         internal static Object Instantiate(Object _original, Transform _parent)
         {
             if (Object.IsNull(_original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -1369,25 +1334,6 @@ namespace UnityEngine
                 return null;
             }
             if (_type.IsInstanceOfType(_value)) return _value;
-            if (_type.IsEnum) return _value is string s ? Enum.Parse(_type, s) : Enum.ToObject(_type, _value);
-            if (_type.IsArray && _value is IEnumerable items)
-            {
-                List<object> list = items.Cast<object>().ToList();
-                Array array = Array.CreateInstance(_type.GetElementType(), list.Count);
-                for (int i = 0; i < list.Count; ++i) array.SetValue(ConvertValue(list[i], _type.GetElementType(), _field), i);
-                return array;
-            }
-            if (IsList(_type) && _value is IEnumerable elements)
-            {
-                IList list = (IList)Activator.CreateInstance(_type);
-                Type element = _type.GetGenericArguments()[0];
-                foreach (object item in elements) list.Add(ConvertValue(item, element, _field));
-                return list;
-            }
-            if (_value is IConvertible && (_type.IsPrimitive || _type == typeof(string) || _type == typeof(decimal)))
-            {
-                return Convert.ChangeType(_value, _type, CultureInfo.InvariantCulture);
-            }
             throw new ArgumentException("Set: a " + _value.GetType().Name + " cannot go into " + _field + " (" + _type.Name + ")");
         }
         #endregion

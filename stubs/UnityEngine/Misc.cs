@@ -145,37 +145,14 @@ namespace UnityEngine
             return bare;
         }
 
-        /// <summary>A blank asset of the type named after the path; textures read a PNG's size, clips a WAV's length.</summary>
+        /// <summary>A blank asset of the type named after the path; clips read a WAV's length.</summary>
         private static Object MakeAsset(Type _type, string _path, string _file)
         {
-            if (_type == typeof(GameObject)) return Host.Prefab(_path);
-            if (typeof(Component).IsAssignableFrom(_type)) return null;
-            if (_type == typeof(Texture) || _type == typeof(Texture2D)) return LoadTexture(_path, _file);
             if (_type == typeof(Sprite)) return new Sprite { m_Name = _path };
             if (_type == typeof(AudioClip)) return new AudioClip { m_Name = _path, m_Length = AudioFiles.WavLength(_file) };
-            if (typeof(ScriptableObject).IsAssignableFrom(_type))
-            {
-                ScriptableObject so = ScriptableObject.CreateInstance(_type);
-                so.m_Name = _path;
-                return so;
-            }
-            if (_type.IsAbstract) return null;
             Object blank = (Object)Activator.CreateInstance(_type, true);
             blank.m_Name = _path;
             return blank;
-        }
-
-        private static Texture2D LoadTexture(string _path, string _file)
-        {
-            Texture2D texture = new Texture2D(1, 1) { m_Name = _path };
-            byte[] head = new byte[32];
-            using (FileStream stream = File.OpenRead(_file))
-            {
-                int read = stream.Read(head, 0, head.Length);
-                if (read < head.Length) Array.Resize(ref head, read);
-            }
-            texture.LoadImage(head);
-            return texture;
         }
 
         /// <summary>Every object of the loaded scenes of that type, inactive ones included.</summary>
@@ -364,7 +341,7 @@ namespace UnityEngine
         internal override void OnHostTick(float _deltaTime)
         {
             if (m_Paused) return;
-            float step = Time.unscaledDeltaTime;
+            float step = _deltaTime;
             if (m_Playing)
             {
                 m_Time += step;
@@ -443,16 +420,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>An axis-aligned box (center and size around the object's position) for trigger checks.</summary>
+    /// <summary>An axis-aligned box (size around the object's position) for trigger checks.</summary>
     public class Collider : Behaviour
     {
-        [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private Vector3 m_Size = Vector3.one;
-        [SerializeField] private bool m_IsTrigger;
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
     }
 
     public class BoxCollider : Collider
@@ -465,41 +438,29 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
         Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        RightShift = 303,
-        LeftShift = 304,
         RightControl = 305,
         LeftControl = 306
     }
 
-    /// <summary>
-    /// Input from the typed commands: a key (or the Submit / Cancel button) is down for one frame or held; a click
-    /// makes mouse button 0 go down and up in one frame. anyKeyDown counts mouse buttons too.
-    /// </summary>
+    /// <summary>Input from the typed commands: a key (or Submit / Cancel) is down for one frame or held; a click is mouse button 0.</summary>
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
         private static readonly HashSet<string> s_ButtonsDown = new HashSet<string>();
-        private static readonly HashSet<string> s_ButtonsHeld = new HashSet<string>();
         private static bool s_Clicked;
 
         public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_ButtonsDown.Count > 0 || s_Clicked; } }
         public static bool GetKey(KeyCode key) { return s_KeysDown.Contains(key) || s_KeysHeld.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
         public static bool GetButtonDown(string buttonName) { return s_ButtonsDown.Contains(buttonName); }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && s_Clicked; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_Clicked; }
 
         /// <summary>"Submit", "Cancel" or a KeyCode name; Return, KeypadEnter and Space also press Submit, Escape Cancel.</summary>
@@ -530,11 +491,7 @@ namespace UnityEngine
         {
             s_KeysDown.Add(_key);
             if (_button != null) s_ButtonsDown.Add(_button);
-            if (_hold)
-            {
-                s_KeysHeld.Add(_key);
-                if (_button != null) s_ButtonsHeld.Add(_button);
-            }
+            if (_hold) s_KeysHeld.Add(_key);
         }
 
         internal static void ClearDown()
@@ -543,11 +500,7 @@ namespace UnityEngine
             s_ButtonsDown.Clear();
         }
 
-        internal static void Release()
-        {
-            s_KeysHeld.Clear();
-            s_ButtonsHeld.Clear();
-        }
+        internal static void Release() { s_KeysHeld.Clear(); }
 
         internal static void Click() { s_Clicked = true; }
 
@@ -619,27 +572,11 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    /// <summary>Reads a local file (a path or a file:// URL) at once; isDone is always true.</summary>
+    /// <summary>A request that is done at once (nothing is read).</summary>
     public class UnityWebRequest
     {
         public bool isDone { get { return true; } }
-        public DownloadHandler downloadHandler { get; private set; }
 
-        public static UnityWebRequest Get(string uri)
-        {
-            string path = uri ?? string.Empty;
-            if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) path = Uri.UnescapeDataString(path.Substring(7));
-            byte[] data = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
-            return new UnityWebRequest { downloadHandler = new DownloadHandler(data) };
-        }
-    }
-
-    public class DownloadHandler
-    {
-        private readonly byte[] m_Data;
-
-        internal DownloadHandler(byte[] _data) { m_Data = _data; }
-
-        public string text { get { return Encoding.UTF8.GetString(m_Data); } }
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(); }
     }
 }

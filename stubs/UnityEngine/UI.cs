@@ -25,14 +25,6 @@ namespace UnityEngine.Events
             else m_Runtime.Add(_call);
         }
 
-        internal void RemoveCall(Delegate _call)
-        {
-            int index = m_Runtime.LastIndexOf(_call);
-            if (index >= 0) m_Runtime.RemoveAt(index);
-            index = m_Persistent.LastIndexOf(_call);
-            if (index >= 0) m_Persistent.RemoveAt(index);
-        }
-
         internal Delegate[] Calls()
         {
             Delegate[] calls = new Delegate[m_Persistent.Count + m_Runtime.Count];
@@ -66,7 +58,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -78,7 +69,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -113,16 +103,9 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 
-    /// <summary>The event system; the host's typed input (click, drag) plays its part.</summary>
-    public class EventSystem : MonoBehaviour
-    {
-    }
-
     /// <summary>A pointer event; position is a screen point.</summary>
     public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem) { }
-
         public Vector2 position { get; set; }
     }
 }
@@ -138,16 +121,12 @@ namespace UnityEngine
         public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, color = new Color32(255, 255, 255, 255) };
     }
 
-    /// <summary>Alpha and input switches for a UI subtree: not interactable or not blocking raycasts stops clicks below it.</summary>
+    /// <summary>The alpha of a UI subtree.</summary>
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
-        [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 
     /// <summary>Screen-point helpers; a RectTransform's position is already a screen point.</summary>
@@ -227,25 +206,21 @@ namespace UnityEngine.UI
         internal override void OnHostEnabled() { SetVerticesDirty(); }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] private Sprite m_Sprite;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] private string m_Text = string.Empty;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
     }
 
-    /// <summary>Base of UI controls; interactable together with the CanvasGroups above it.</summary>
+    /// <summary>Base of UI controls.</summary>
     public class Selectable : MonoBehaviour
     {
         [SerializeField] private bool m_Interactable = true;
@@ -254,18 +229,7 @@ namespace UnityEngine.UI
 
         internal bool IsActive() { return isActiveAndEnabled; }
 
-        internal bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (Transform t = transform; t is not null; t = t.m_Parent)
-            {
-                foreach (Component c in t.m_GameObject.m_Components)
-                {
-                    if (c is CanvasGroup group && !group.m_Destroyed && group.m_Enabled && !group.interactable) return false;
-                }
-            }
-            return true;
-        }
+        internal bool IsInteractable() { return m_Interactable; }
     }
 
     /// <summary>A button: onClick fires when it is clicked while active and interactable.</summary>
@@ -316,7 +280,7 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>A value between minValue and maxValue: setting it clamps and fires onValueChanged when it changes.</summary>
+    /// <summary>A value between 0 and maxValue: setting it clamps and fires onValueChanged when it changes.</summary>
     public class Slider : Selectable
     {
         [Serializable]
@@ -324,22 +288,11 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value);
-            }
-        }
 
         public float maxValue
         {
@@ -359,7 +312,7 @@ namespace UnityEngine.UI
 
         private void Set(float _input)
         {
-            float v = Mathf.Clamp(_input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
+            float v = Mathf.Clamp(_input, Math.Min(0f, m_MaxValue), Math.Max(0f, m_MaxValue));
             if (m_Value == v) return;
             m_Value = v;
             m_OnValueChanged.Invoke(v);
