@@ -9,7 +9,7 @@ namespace RAT
     /// <summary>
     /// rat screen transition class.
     /// Covers the screen, calls back, and uncovers it when the callback says it is done.
-    /// Keep its object active: the covering is drawn by the Image and/or CanvasGroup on it.
+    /// Keep its object active: the covering is drawn by the Image on it.
     /// A transition started while another one runs waits for it, then runs in turn.
     /// </summary>
     public class RatTransition : MonoBehaviour
@@ -124,10 +124,6 @@ namespace RAT
 
         private void SetCover(float _alpha)
         {
-            CanvasGroup group = GetComponent<CanvasGroup>();
-            if (group != null)
-                group.alpha = _alpha;
-
             Image image = GetComponent<Image>();
             if (image != null)
             {

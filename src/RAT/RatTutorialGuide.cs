@@ -35,12 +35,6 @@ namespace RAT
         public void FocusStart(GameObject _target)
         {
             RectTransform target = _target.GetComponent<RectTransform>();
-            if (target == null)
-            {
-                FocusStartScreen(RectTransformUtility.WorldToScreenPoint(Camera.main, _target.transform.position), Rect.zero);
-                return;
-            }
-
             Vector3[] corners = new Vector3[4];
             target.GetWorldCorners(corners);
             FocusStart(new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y));
