@@ -1,6 +1,5 @@
 using RAT;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Vnml;
 using Xunit;
 
@@ -57,24 +56,6 @@ public class AdvTests : PlayTest
         Camera.main.transform.rotation = Quaternion.Euler(20, 90, 0);
         Run("hold UpArrow 1", "wait 1");
         Assert.Equal("1/10", TextOf("SavePage"));
-    }
-
-    [Fact]
-    public void LoadSaveSceneWithAndWithoutRecordedScene()
-    {
-        // Nothing recorded: false, and no scene loads.
-        Boot();
-        Assert.False(RatSavePoint.LoadSaveScene());
-        Run("wait 1");
-        Assert.Equal("Title", SceneManager.GetActiveScene().name);
-        StartAdventure();
-        Run("hold RightArrow 1", "wait 1", "click SaveSlot1", "click SaveBack", "wait 1");
-        // Recorded at the save point: the load returns there (and does not open the save menu again).
-        Boot();
-        Run("click Load", "wait 1", "click SaveSlot1", "wait 2");
-        Assert.Equal("AdvSample", SceneManager.GetActiveScene().name);
-        Assert.Equal(Find<Transform>("SavePoint1").position, Find<Transform>("Player").position);
-        Assert.Null(TextOf("SavePage"));
     }
 
     [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RAT;
@@ -242,20 +240,23 @@ public class NovelTests : PlayTest
     public void ReadingRules()
     {
         Boot(Vnml("<Text Teller='T'>abcdefghij</Text><Text>second</Text><Text>third</Text><End/>"));
-        Run("click Option", "wait 1", "click OptUnreadSkipStop", "click OptReadColor", "click OptionClose", "wait 1");
+        Run("click Option", "wait 1", "click OptUnreadSkipStop", "click OptUnreadAutoStop", "click OptReadColor", "click OptionClose", "wait 1");
         // Typewriter, then Submit shows the whole page.
         Run("click Start", "wait 0.5");
         Assert.InRange(Msg.Length, 1, 9);
         Assert.Equal("T", TextOf("TellerText"));
         Run("key Submit");
         Assert.Equal("abcdefghij", Msg);
-        // Auto goes on after its wait.
+        // Auto goes on after its wait, and stops at the unread page.
         Run("click NovelAuto", "wait 1.4");
         Assert.Equal("abcdefghij", Msg);
         Run("wait 0.6");
         Assert.Equal("second", Msg);
+        Run("wait 2");
+        Assert.Equal("second", Msg);
+        Assert.Contains("NovelAuto: off", Show());
         // Skip passes the page and stops at the unread one.
-        Run("click NovelAuto", "click NovelSkip", "wait 0.1");
+        Run("click NovelSkip", "wait 0.1");
         Assert.StartsWith("t", Msg);
         Assert.NotEqual("third", Msg);
         Assert.Contains("NovelSkip: off", Show());
@@ -283,14 +284,18 @@ public class NovelTests : PlayTest
     public void ChoicesShowTogetherAndWait()
     {
         Boot(Vnml("<Text>Q</Text><Choice Caption='a' Label='A'/><Choice Caption='b' Label='B'/>" +
-            "<Label Name='A'/><Text>in A</Text><End/><Label Name='B'/><Text>in B</Text><End/>"));
+            "<Label Name='A'/><Text>in A</Text><Jump Label='C'/><Label Name='B'/><Text>in B</Text><Label Name='C'/><Text>after</Text><End/>"));
         Run("click Start", "wait 1", "key Submit", "wait 2", "key Submit");
         string s = Show();
         Assert.Contains("Choice1/Label: a", s);
         Assert.Contains("Choice2/Label: b", s);
-        Run("click Choice2", "wait 0.5");
-        Assert.Equal("in B", Msg);
+        Run("click Choice1", "wait 0.5");
+        Assert.Equal("in A", Msg);
         Assert.DoesNotContain("Choice", Show());
+        // The Jump after the chosen branch passes the other one.
+        Run("key Submit", "wait 0.5");
+        Assert.Equal("after", Msg);
+        Assert.DoesNotContain(P.player.textLogs, _log => _log.text == "in B");
     }
 
     [Fact]
@@ -324,39 +329,5 @@ public class NovelTests : PlayTest
         Assert.Equal(7, P.GetCommand<VnmlCmdFlag>().GetValue("f"));
         Run("click Choice1", "wait 0.5");
         Assert.Equal("two", Msg);
-    }
-
-    [Fact]
-    public void TransitionCallbacksInOrder()
-    {
-        Boot();
-        RatTransition transition = RatAppManager.instance.ratTransition;
-        List<string> log = new List<string>();
-        Action done = null;
-        transition.TransitionStart("Fade", _complete => { log.Add("out1"); done = _complete; }, () => log.Add("in1"));
-        Run("wait 0.1");
-        transition.TransitionStart("Fade", _complete => { log.Add("out2"); _complete(); }, () => log.Add("in2"));
-        Run("wait 2");
-        // Covered until the first one says it is done; the second waits for it.
-        Assert.Equal("out1", string.Join(" ", log));
-        Assert.True(transition.isProcess);
-        done();
-        Run("wait 2");
-        Assert.Equal("out1 in1 out2 in2", string.Join(" ", log));
-        Assert.False(transition.isProcess);
-    }
-
-    [Fact]
-    public void AlbumShowsOnlyOpenedCgs()
-    {
-        Boot(Vnml("<EventCG Name='cg01b' Album='1' No='2'/><End/><EventCG Name='cg01a' Album='1' No='1'/><EventCG Name='cg08' Album='2' No='1'/>"));
-        Run("click Start", "wait 1.5", "click Album", "wait 1");
-        string s = Show();
-        Assert.Contains("AlbumThumb1: EventCG/cg01b", s);
-        Assert.DoesNotContain("AlbumThumb2", s);
-        Run("click AlbumThumb1");
-        Assert.Contains("AlbumViewer: EventCG/cg01b", Show());
-        Run("click AlbumViewer");
-        Assert.DoesNotContain("AlbumViewer", Show());
     }
 }

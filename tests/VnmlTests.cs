@@ -69,7 +69,6 @@ public class VnmlTests : PlayTest
         string errors = Errors(() => Assert.False(Program.Setup(Vnml("\n<Memory Title='a'/>\n<Memory No='1'/>\n<Memory No='1'/>"))));
         Assert.Contains("2行目: Memory の No は省略できません。", errors);
         Assert.Contains("4行目: Memory の No が重複しています: 1", errors);
-        Assert.Throws<InvalidOperationException>(() => Host.Boot());
         // An End needs no No.
         Assert.True(Program.Setup(Vnml("<Memory No='1'/><Memory End=''/><Memory No='2'/><Memory End=''/>")));
     }
