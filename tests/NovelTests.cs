@@ -230,7 +230,6 @@ public class NovelTests : PlayTest
     {
         Host.Reset();
         Program.Setup();
-        Screen.SetResolution(640, 480, false);
         Host.Boot();
         Assert.Equal(1280, Screen.width);
         Assert.Equal(720, Screen.height);

@@ -33,8 +33,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type m_Type;
-        public RequireComponent(Type requiredComponent) { m_Type = requiredComponent; }
+        internal readonly Type type;
+        public RequireComponent(Type requiredComponent) { type = requiredComponent; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -59,26 +59,26 @@ namespace UnityEngine
     /// <summary>A blank placeholder texture; LoadImage reads a PNG's width and height.</summary>
     public class Texture : Object
     {
-        internal int m_Width;
-        internal int m_Height;
+        internal int pixelsWide;
+        internal int pixelsHigh;
 
-        public int width { get { return m_Width; } }
-        public int height { get { return m_Height; } }
+        public int width { get { return pixelsWide; } }
+        public int height { get { return pixelsHigh; } }
     }
 
     public sealed class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
-            m_Width = width;
-            m_Height = height;
+            pixelsWide = width;
+            pixelsHigh = height;
         }
 
         public bool LoadImage(byte[] data)
         {
             if (!ImageFiles.TryReadPngSize(data, out int w, out int h)) return false;
-            m_Width = w;
-            m_Height = h;
+            pixelsWide = w;
+            pixelsHigh = h;
             return true;
         }
     }
@@ -101,11 +101,11 @@ namespace UnityEngine
     /// <summary>A blank sound; its length comes from a WAV header (data bytes / byte rate), else 0.</summary>
     public sealed class AudioClip : Object
     {
-        internal float m_Length;
+        internal float seconds;
 
         internal AudioClip() { }
 
-        public float length { get { return m_Length; } }
+        public float length { get { return seconds; } }
     }
 
     /// <summary>
@@ -120,11 +120,11 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(path)) return null;
             string key = typeof(T).FullName + "|" + path;
-            if (Host.s_Assets.TryGetValue(key, out Object cached) && cached != null) return (T)cached;
+            if (Host.assets.TryGetValue(key, out Object cached) && cached != null) return (T)cached;
             string file = FindFile(path);
             if (file == null) return null;
             T asset = MakeAsset(typeof(T), path, file) as T;
-            if (asset != null) Host.s_Assets[key] = asset;
+            if (asset != null) Host.assets[key] = asset;
             return asset;
         }
 
@@ -148,10 +148,10 @@ namespace UnityEngine
         /// <summary>A blank asset of the type named after the path; clips read a WAV's length.</summary>
         private static Object MakeAsset(Type _type, string _path, string _file)
         {
-            if (_type == typeof(Sprite)) return new Sprite { m_Name = _path };
-            if (_type == typeof(AudioClip)) return new AudioClip { m_Name = _path, m_Length = AudioFiles.WavLength(_file) };
+            if (_type == typeof(Sprite)) return new Sprite { objectName = _path };
+            if (_type == typeof(AudioClip)) return new AudioClip { objectName = _path, seconds = AudioFiles.WavLength(_file) };
             Object blank = (Object)Activator.CreateInstance(_type, true);
-            blank.m_Name = _path;
+            blank.objectName = _path;
             return blank;
         }
 
@@ -208,8 +208,8 @@ namespace UnityEngine
 
     internal static class ImageFiles
     {
-        private static readonly byte[] s_Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
-        private static uint[] s_CrcTable;
+        private static readonly byte[] signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+        private static uint[] crcTable;
 
         internal static bool TryReadPngSize(byte[] _data, out int _width, out int _height)
         {
@@ -217,7 +217,7 @@ namespace UnityEngine
             if (_data == null || _data.Length < 24) return false;
             for (int i = 0; i < 8; ++i)
             {
-                if (_data[i] != s_Signature[i]) return false;
+                if (_data[i] != signature[i]) return false;
             }
             if (_data[12] != 'I' || _data[13] != 'H' || _data[14] != 'D' || _data[15] != 'R') return false;
             _width = (_data[16] << 24) | (_data[17] << 16) | (_data[18] << 8) | _data[19];
@@ -232,7 +232,7 @@ namespace UnityEngine
             if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
             using (FileStream file = File.Create(_path))
             {
-                file.Write(s_Signature, 0, s_Signature.Length);
+                file.Write(signature, 0, signature.Length);
                 byte[] header = new byte[13];
                 WriteBigEndian(header, 0, (uint)_width);
                 WriteBigEndian(header, 4, (uint)_height);
@@ -268,7 +268,7 @@ namespace UnityEngine
 
         private static uint Crc(uint _crc, byte[] _data)
         {
-            if (s_CrcTable == null)
+            if (crcTable == null)
             {
                 uint[] table = new uint[256];
                 for (uint n = 0; n < 256; ++n)
@@ -277,9 +277,9 @@ namespace UnityEngine
                     for (int k = 0; k < 8; ++k) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
                     table[n] = c;
                 }
-                s_CrcTable = table;
+                crcTable = table;
             }
-            foreach (byte b in _data) _crc = s_CrcTable[(_crc ^ b) & 0xFF] ^ (_crc >> 8);
+            foreach (byte b in _data) _crc = crcTable[(_crc ^ b) & 0xFF] ^ (_crc >> 8);
             return _crc;
         }
 
@@ -297,68 +297,66 @@ namespace UnityEngine
     /// <summary>Plays nothing; isPlaying holds for the clip's length (or until Stop; Pause suspends it).</summary>
     public sealed class AudioSource : Behaviour
     {
-        [SerializeField] private AudioClip m_Clip;
-        [SerializeField] private float m_Volume = 1f;
-        [SerializeField] private bool m_Loop;
-        private bool m_Playing;
-        private bool m_Paused;
-        private float m_Time;
-        private float m_OneShotLeft;
-        private bool m_OneShot;
+        [SerializeField] private float level = 1f;
+        private bool playing;
+        private bool paused;
+        private float elapsed;
+        private float oneShotLeft;
+        private bool oneShot;
 
-        public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool isPlaying { get { return !m_Paused && (m_Playing || m_OneShot); } }
+        [field: SerializeField] public AudioClip clip { get; set; }
+        public float volume { get { return level; } set { level = Mathf.Clamp01(value); } }
+        [field: SerializeField] public bool loop { get; set; }
+        public bool isPlaying { get { return !paused && (playing || oneShot); } }
 
         public void Play()
         {
-            if (m_Clip == null) return;
-            m_Playing = true;
-            m_Paused = false;
-            m_Time = 0f;
+            if (clip == null) return;
+            playing = true;
+            paused = false;
+            elapsed = 0f;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
             if (clip == null) return;
-            m_OneShot = true;
-            m_OneShotLeft = Math.Max(m_OneShotLeft, clip.length);
+            oneShot = true;
+            oneShotLeft = Math.Max(oneShotLeft, clip.length);
         }
 
         public void Stop()
         {
-            m_Playing = false;
-            m_Paused = false;
-            m_OneShot = false;
-            m_OneShotLeft = 0f;
-            m_Time = 0f;
+            playing = false;
+            paused = false;
+            oneShot = false;
+            oneShotLeft = 0f;
+            elapsed = 0f;
         }
 
-        public void Pause() { m_Paused = true; }
-        public void UnPause() { m_Paused = false; }
+        public void Pause() { paused = true; }
+        public void UnPause() { paused = false; }
 
         internal override void OnHostTick(float _deltaTime)
         {
-            if (m_Paused) return;
+            if (paused) return;
             float step = _deltaTime;
-            if (m_Playing)
+            if (playing)
             {
-                m_Time += step;
-                float length = m_Clip == null ? 0f : m_Clip.length;
-                if (m_Time >= length)
+                elapsed += step;
+                float length = clip == null ? 0f : clip.length;
+                if (elapsed >= length)
                 {
-                    if (m_Loop && length > 0f) m_Time %= length;
-                    else if (!m_Loop) m_Playing = false;
+                    if (loop && length > 0f) elapsed %= length;
+                    else if (!loop) playing = false;
                 }
             }
-            if (m_OneShot)
+            if (oneShot)
             {
-                m_OneShotLeft -= step;
-                if (m_OneShotLeft <= 0f)
+                oneShotLeft -= step;
+                if (oneShotLeft <= 0f)
                 {
-                    m_OneShot = false;
-                    m_OneShotLeft = 0f;
+                    oneShot = false;
+                    oneShotLeft = 0f;
                 }
             }
         }
@@ -367,25 +365,23 @@ namespace UnityEngine
     /// <summary>The state of an animator layer; each state lasts 1 s.</summary>
     public struct AnimatorStateInfo
     {
-        private readonly float m_NormalizedTime;
+        internal AnimatorStateInfo(float _normalizedTime) { normalizedTime = _normalizedTime; }
 
-        internal AnimatorStateInfo(float _normalizedTime) { m_NormalizedTime = _normalizedTime; }
-
-        public float normalizedTime { get { return m_NormalizedTime; } }
+        public float normalizedTime { get; }
     }
 
     /// <summary>Plays no animation: normalizedTime grows by deltaTime over a 1 s state and restarts on Play and on activation.</summary>
     public sealed class Animator : Behaviour
     {
-        private double m_NormalizedTime;
+        private double progress;
 
         /// <summary>Restarts: normalizedTime back to 0 (the state's name is not kept).</summary>
-        public void Play(string stateName) { m_NormalizedTime = 0; }
+        public void Play(string stateName) { progress = 0; }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo((float)m_NormalizedTime); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo((float)progress); }
 
-        internal override void OnHostEnabled() { m_NormalizedTime = 0; }
-        internal override void OnHostTick(float _deltaTime) { m_NormalizedTime += _deltaTime; }
+        internal override void OnHostEnabled() { progress = 0; }
+        internal override void OnHostTick(float _deltaTime) { progress += _deltaTime; }
     }
     #endregion
 
@@ -399,11 +395,11 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject go in Host.s_Objects)
+                foreach (GameObject go in Host.objects)
                 {
                     if (!Host.CanRun(go) || !go.activeInHierarchy || go.tag != "MainCamera") continue;
                     Camera camera = go.GetComponent<Camera>();
-                    if (camera != null && camera.m_Enabled) return camera;
+                    if (camera != null && camera.isEnabled) return camera;
                 }
                 return null;
             }
@@ -423,9 +419,7 @@ namespace UnityEngine
     /// <summary>An axis-aligned box (size around the object's position) for trigger checks.</summary>
     public class Collider : Behaviour
     {
-        [SerializeField] private Vector3 m_Size = Vector3.one;
-
-        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+        [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
     }
 
     public class BoxCollider : Collider
@@ -434,34 +428,34 @@ namespace UnityEngine
     #endregion
 
     #region input
-    /// <summary>Key codes as the engine numbers them (the ones the typed input can name).</summary>
+    /// <summary>The keys the typed input can name.</summary>
     public enum KeyCode
     {
-        None = 0,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        KeypadEnter = 271,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        RightControl = 305,
-        LeftControl = 306
+        None,
+        Return,
+        Escape,
+        Space,
+        KeypadEnter,
+        UpArrow,
+        DownArrow,
+        RightArrow,
+        LeftArrow,
+        RightControl,
+        LeftControl
     }
 
     /// <summary>Input from the typed commands: a key (or Submit / Cancel) is down for one frame or held; a click is mouse button 0.</summary>
     public static class Input
     {
-        private static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
-        private static readonly HashSet<string> s_ButtonsDown = new HashSet<string>();
-        private static bool s_Clicked;
+        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
+        private static readonly HashSet<string> buttonsDown = new HashSet<string>();
+        private static bool clicked;
 
-        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_ButtonsDown.Count > 0 || s_Clicked; } }
-        public static bool GetKey(KeyCode key) { return s_KeysDown.Contains(key) || s_KeysHeld.Contains(key); }
-        public static bool GetButtonDown(string buttonName) { return s_ButtonsDown.Contains(buttonName); }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && s_Clicked; }
+        public static bool anyKeyDown { get { return keysDown.Count > 0 || buttonsDown.Count > 0 || clicked; } }
+        public static bool GetKey(KeyCode key) { return keysDown.Contains(key) || keysHeld.Contains(key); }
+        public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && clicked; }
 
         /// <summary>"Submit", "Cancel" or a KeyCode name; Return, KeypadEnter and Space also press Submit, Escape Cancel.</summary>
         internal static bool TryParse(string _name, out KeyCode _key, out string _button)
@@ -489,25 +483,25 @@ namespace UnityEngine
 
         internal static void Press(KeyCode _key, string _button, bool _hold)
         {
-            s_KeysDown.Add(_key);
-            if (_button != null) s_ButtonsDown.Add(_button);
-            if (_hold) s_KeysHeld.Add(_key);
+            keysDown.Add(_key);
+            if (_button != null) buttonsDown.Add(_button);
+            if (_hold) keysHeld.Add(_key);
         }
 
         internal static void ClearDown()
         {
-            s_KeysDown.Clear();
-            s_ButtonsDown.Clear();
+            keysDown.Clear();
+            buttonsDown.Clear();
         }
 
-        internal static void Release() { s_KeysHeld.Clear(); }
+        internal static void Release() { keysHeld.Clear(); }
 
-        internal static void Click() { s_Clicked = true; }
+        internal static void Click() { clicked = true; }
 
         internal static void EndFrame()
         {
             ClearDown();
-            s_Clicked = false;
+            clicked = false;
         }
 
         internal static void Reset()
@@ -537,29 +531,22 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
         /// <summary>Ends the host's typed-input loop.</summary>
-        public static void Quit() { Host.s_Quit = true; }
+        public static void Quit() { Host.quit = true; }
     }
 
-    /// <summary>The screen: 1280x720 unless SetResolution changes it.</summary>
+    /// <summary>The screen: 640x480 until SetResolution changes it.</summary>
     public static class Screen
     {
-        private static int s_Width;
-        private static int s_Height;
-
-        public static int width { get { return s_Width; } }
-        public static int height { get { return s_Height; } }
+        public static int width { get; private set; }
+        public static int height { get; private set; }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            s_Width = width;
-            s_Height = height;
+            Screen.width = width;
+            Screen.height = height;
         }
 
-        internal static void Reset()
-        {
-            s_Width = 1280;
-            s_Height = 720;
-        }
+        internal static void Reset() { SetResolution(640, 480, false); }
     }
 
     public static class ScreenCapture

@@ -8,71 +8,31 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    /// <summary>
-    /// Listeners added while a scene is composed count as the scene's persistent calls: Instantiate copies them
-    /// (re-pointed at the clones) and RemoveAllListeners keeps them. Listeners added at run time are not copied.
-    /// </summary>
-    [Serializable]
-    public abstract class UnityEventBase
+    /// <summary>The listeners of an event; a cloned control starts with none.</summary>
+    public abstract class EventListeners
     {
-        internal readonly List<Delegate> m_Persistent = new List<Delegate>();
-        internal readonly List<Delegate> m_Runtime = new List<Delegate>();
+        internal readonly List<Delegate> listeners = new List<Delegate>();
 
-        internal void AddCall(Delegate _call)
-        {
-            if (_call == null) return;
-            if (Host.s_Composing) m_Persistent.Add(_call);
-            else m_Runtime.Add(_call);
-        }
-
-        internal Delegate[] Calls()
-        {
-            Delegate[] calls = new Delegate[m_Persistent.Count + m_Runtime.Count];
-            m_Persistent.CopyTo(calls, 0);
-            m_Runtime.CopyTo(calls, m_Persistent.Count);
-            return calls;
-        }
-
-        /// <summary>Removes the listeners added at run time.</summary>
-        public void RemoveAllListeners() { m_Runtime.Clear(); }
-
-        internal UnityEventBase HostClone(Dictionary<Object, Object> _map)
-        {
-            UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            foreach (Delegate call in m_Persistent)
-            {
-                if (call.Target is Object target && _map.TryGetValue(target, out Object clone))
-                {
-                    copy.m_Persistent.Add(Delegate.CreateDelegate(call.GetType(), clone, call.Method));
-                }
-                else
-                {
-                    copy.m_Persistent.Add(call);
-                }
-            }
-            return copy;
-        }
+        public void RemoveAllListeners() { listeners.Clear(); }
     }
 
-    [Serializable]
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent : EventListeners
     {
-        public void AddListener(UnityAction call) { AddCall(call); }
+        public void AddListener(UnityAction call) { listeners.Add(call); }
 
         public void Invoke()
         {
-            foreach (Delegate call in Calls()) ((UnityAction)call)();
+            foreach (Delegate call in listeners.ToArray()) ((UnityAction)call)();
         }
     }
 
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
+    public class UnityEvent<T0> : EventListeners
     {
-        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate call in Calls()) ((UnityAction<T0>)call)(arg0);
+            foreach (Delegate call in listeners.ToArray()) ((UnityAction<T0>)call)(arg0);
         }
     }
 }
@@ -124,9 +84,9 @@ namespace UnityEngine
     /// <summary>The alpha of a UI subtree.</summary>
     public sealed class CanvasGroup : Behaviour
     {
-        [SerializeField] private float m_Alpha = 1f;
+        [SerializeField] private float opacity = 1f;
 
-        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public float alpha { get { return opacity; } set { opacity = Mathf.Clamp01(value); } }
     }
 
     /// <summary>Screen-point helpers; a RectTransform's position is already a screen point.</summary>
@@ -154,15 +114,13 @@ namespace UnityEngine.UI
     /// <summary>Collects the vertices a graphic builds in OnPopulateMesh.</summary>
     public class VertexHelper
     {
-        private readonly List<UIVertex> m_Vertices = new List<UIVertex>();
+        private readonly List<UIVertex> vertices = new List<UIVertex>();
 
-        internal int Count { get { return m_Vertices.Count; } }
-
-        public void Clear() { m_Vertices.Clear(); }
+        public void Clear() { vertices.Clear(); }
 
         public void AddUIVertexQuad(UIVertex[] verts)
         {
-            for (int i = 0; i < 4; ++i) m_Vertices.Add(verts[i]);
+            for (int i = 0; i < 4; ++i) vertices.Add(verts[i]);
         }
     }
 
@@ -170,17 +128,17 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour
     {
-        [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private Material m_Material;
-        internal bool m_Dirty;
+        [SerializeField] private Color tint = Color.white;
+        [SerializeField] private Material ownMaterial;
+        internal bool dirty;
 
         public virtual Color color
         {
-            get { return m_Color; }
+            get { return tint; }
             set
             {
-                if (m_Color == value) return;
-                m_Color = value;
+                if (tint == value) return;
+                tint = value;
                 SetVerticesDirty();
             }
         }
@@ -189,10 +147,10 @@ namespace UnityEngine.UI
         {
             get
             {
-                if (m_Material is null) m_Material = new Material();
-                return m_Material;
+                if (ownMaterial is null) ownMaterial = new Material();
+                return ownMaterial;
             }
-            set { m_Material = value; }
+            set { ownMaterial = value; }
         }
 
         public virtual void SetVerticesDirty() { Host.MarkDirty(this); }
@@ -208,114 +166,87 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        [SerializeField] private Sprite m_Sprite;
-
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        [field: SerializeField] public Sprite sprite { get; set; }
     }
 
     public class Text : Graphic
     {
-        [SerializeField] private string m_Text = string.Empty;
+        [SerializeField] private string content = string.Empty;
 
-        public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+        public virtual string text { get { return content; } set { content = value ?? string.Empty; } }
     }
 
     /// <summary>Base of UI controls.</summary>
     public class Selectable : MonoBehaviour
     {
-        [SerializeField] private bool m_Interactable = true;
-
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-        internal bool IsActive() { return isActiveAndEnabled; }
-
-        internal bool IsInteractable() { return m_Interactable; }
+        [field: SerializeField] public bool interactable { get; set; } = true;
     }
 
     /// <summary>A button: onClick fires when it is clicked while active and interactable.</summary>
     public class Button : Selectable, IPointerClickHandler
     {
-        [Serializable]
-        public class ButtonClickedEvent : Events.UnityEvent
-        {
-        }
-
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public Events.UnityEvent onClick { get; } = new Events.UnityEvent();
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
         }
     }
 
     /// <summary>An on/off switch: setting isOn to a new value fires onValueChanged; a click flips it.</summary>
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable]
-        public class ToggleEvent : Events.UnityEvent<bool>
-        {
-        }
+        [SerializeField] private bool on;
 
-        [SerializeField] private bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
+        public Events.UnityEvent<bool> onValueChanged { get; } = new Events.UnityEvent<bool>();
 
         public bool isOn
         {
-            get { return m_IsOn; }
+            get { return on; }
             set
             {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(m_IsOn);
+                if (on == value) return;
+                on = value;
+                onValueChanged.Invoke(on);
             }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) return;
-            isOn = !isOn;
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
         }
     }
 
     /// <summary>A value between 0 and maxValue: setting it clamps and fires onValueChanged when it changes.</summary>
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : Events.UnityEvent<float>
-        {
-        }
+        [SerializeField] private float top = 1f;
+        [SerializeField] private float current;
 
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private float m_Value;
-        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public Events.UnityEvent<float> onValueChanged { get; } = new Events.UnityEvent<float>();
 
         public float maxValue
         {
-            get { return m_MaxValue; }
+            get { return top; }
             set
             {
-                m_MaxValue = value;
-                Set(m_Value);
+                top = value;
+                Set(current);
             }
         }
 
         public virtual float value
         {
-            get { return m_Value; }
+            get { return current; }
             set { Set(value); }
         }
 
         private void Set(float _input)
         {
-            float v = Mathf.Clamp(_input, Math.Min(0f, m_MaxValue), Math.Max(0f, m_MaxValue));
-            if (m_Value == v) return;
-            m_Value = v;
-            m_OnValueChanged.Invoke(v);
+            float v = Mathf.Clamp(_input, Math.Min(0f, top), Math.Max(0f, top));
+            if (current == v) return;
+            current = v;
+            onValueChanged.Invoke(v);
         }
     }
 }
