@@ -56,6 +56,11 @@ public class AdvTests : PlayTest
         Camera.main.transform.rotation = Quaternion.Euler(20, 90, 0);
         Run("hold UpArrow 1", "wait 1");
         Assert.Equal("1/10", TextOf("SavePage"));
+        // A save there loads back at the save point after a restart.
+        Run("click SaveSlot1", "click SaveBack", "wait 1");
+        Boot();
+        Run("click Load", "wait 1", "click SaveSlot1", "wait 2");
+        Assert.Equal(Find<Transform>("SavePoint1").position, Find<Transform>("Player").position);
     }
 
     [Fact]
