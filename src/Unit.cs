@@ -103,6 +103,8 @@ public class Unit : MonoBehaviour
     protected bool skillOn;
     // スキルになるまでの時間測定
     protected float skillTime;
+    // スキルで攻撃力を置き換える前の攻撃力
+    protected float attackBeforeSkill;
     // 反転のためにスケールの値を見る
     protected RectTransform childImage;
 
@@ -134,7 +136,7 @@ public class Unit : MonoBehaviour
     // 防衛時のダメージを受ける
     public void DamegeHp( int damege )
     {
-        currentHp -= damege;
+        currentHp = Mathf.Max( currentHp - damege, 0 );
     }
     // スキルゲージを減らす
     public void DamegeSp( int damege )
@@ -377,7 +379,7 @@ public class Unit : MonoBehaviour
             {
                 skillOn = false;
                 skillBurn.SetActive( false );
-                attack = attack / 1.3f;
+                attack = attackBeforeSkill;
                 attackDistance = attackDistance / 3;
                 searchEnemyDistance = searchEnemyDistance / 3;
                 skillTime = 0f;
@@ -388,6 +390,7 @@ public class Unit : MonoBehaviour
                 skillOn = true;
                 skillBurn.SetActive( true );
                 skillOk.SetActive( false );
+                attackBeforeSkill = attack;
                 attack = 15000;
                 attackDistance = attackDistance * 3;
                 searchEnemyDistance = searchEnemyDistance * 3;
@@ -567,7 +570,17 @@ public class Unit : MonoBehaviour
         }
         else
         {
-            attack = attack * 3;
+            if ( skillOn )
+            {
+                skillOn = false;
+                attack = attack / 3;
+                currentSp = 30f;
+            } else
+            {
+                skillOn = true;
+                attack = attack * 3;
+                skillTime = 30f;
+            }
         }
     }
 

@@ -100,8 +100,8 @@ public class UnitAI
             return;
         }
 
-        //ヒーラーは攻撃対象を変えない
-        if (attacker.healer)
+        //ヒーラーは攻撃対象を変えない（回復されても反撃しない）
+        if (ownerUnit.healer || attacker.healer)
         {
             return;
         }

@@ -196,6 +196,8 @@ public class BattleTests : GameTest
         Assert.Equal(9, before.Count);
         Assert.DoesNotContain(before.Keys, u => u.GetSkillOn());
         Assert.Equal(0f, Find<Unit>("UnitArisiaFinal(Clone)").attack);
+        // Sibira's final form gets her own attack back.
+        Assert.Equal(30f, Find<Unit>("UnitSibiraFinal(Clone)").attack);
     }
 
     [Fact]
@@ -327,6 +329,14 @@ public class BattleTests : GameTest
         Assert.Equal(81, hero.GetCurrentHp());
         hero.Attack(Fort);
         Assert.Equal(10, Fort.GetCurrentHp());
+        // The fort's own damage stops at zero, which is death.
+        Fort.DamegeHp(11);
+        Assert.True(Fort.IsDead());
+        // A skill with no branch of its own triples attack until it ends.
+        soldier.SkillUse();
+        Assert.True(soldier.GetSkillOn());
+        soldier.SkillUse();
+        Assert.Equal(13f, soldier.attack);
     }
 
     [Fact]
