@@ -49,6 +49,11 @@ public class NovelTests : PlayTest
         Assert.DoesNotContain("TitleMenu/Stage002:", title);
         Assert.Contains("TitleMenu/Album:", title);
         Assert.Equal("Bgm/title", Find<AudioSource>("AudioBgm").clip.name);
+        // A second manager goes as a duplicate and leaves the first one in place.
+        RatAppManager app = RatAppManager.instance;
+        new GameObject("Copy").AddComponent<RatAppManager>();
+        Run("wait 0.1");
+        Assert.Same(app, RatAppManager.instance);
         // Stage 1 cleared (option toggle): Stage002 shows when the title comes back.
         Run("click Option", "wait 1", "click OptStageClear001", "click OptionClose", "wait 1.5");
         Assert.Contains("TitleMenu/Stage002:", Show());
@@ -144,11 +149,17 @@ public class NovelTests : PlayTest
         Assert.Single(File.ReadAllBytes(Saved("save0000.dat")));
         Run("click SaveSlot1", "wait 1.1", "click DialogYes", "wait 1.1");
         Assert.True(File.ReadAllBytes(Saved("save0000.dat")).Length > 1);
+        // A page change lets the slot's old thumbnail go.
+        Sprite thumb = Find<Image>("SaveSlot1Thumb").sprite;
         Run("click SaveNext", "click SaveSlot1");
+        Assert.True(thumb == null);
         Assert.Equal("2/10", TextOf("SavePage"));
         Assert.True(File.Exists(Saved("save0004.dat")));
         // A LoadScene script: a story save (no save point recorded) loads the start scene.
-        Run("click SaveBack", "wait 1", "click NovelLoad", "wait 1", "click SaveSlot1", "wait 2");
+        // Back twice goes back once.
+        Run("click SaveBack", "click SaveBack", "wait 1");
+        Assert.Null(GameObject.Find("SaveLoadMenu"));
+        Run("click NovelLoad", "wait 1", "click SaveSlot1", "wait 2");
         Assert.Equal("AdvSample", SceneManager.GetActiveScene().name);
     }
 
@@ -314,7 +325,8 @@ public class NovelTests : PlayTest
     [Fact]
     public void SaveDataRoundTripResumesTheStory()
     {
-        string vnml = Vnml("<Bg Name='castle'/><Sprite Name='flag' Z='2'/><Sprite Name='banner' Z='1'/><Flag Name='f' Value='7'/><Text>one</Text><Choice Caption='c' Label='L'/><Label Name='L'/><Text>two</Text><End/>");
+        string vnml = Vnml("<Bg Name='castle'/><Sprite Name='flag' Z='2'/><Sprite Name='banner' Z='1'/><Flag Name='f' Value='7'/>" +
+            "<EventCG Name='cg01b' Sabun='2'/><Focus Show='' Path='AudioBgm' W='10' H='10'/><Text>one</Text><Choice Caption='c' Label='L'/><Label Name='L'/><Text>two</Text><End/>");
         Boot(vnml);
         Run("click Start", "wait 1", "key Submit", "wait 0.5", "click NovelSave", "wait 1", "click SaveSlot1");
         // Read on to "two", then load: the page that was showing goes.
@@ -328,5 +340,10 @@ public class NovelTests : PlayTest
         Assert.Equal(7, P.GetCommand<VnmlCmdFlag>().GetValue("f"));
         Run("click Choice1", "wait 0.5");
         Assert.Equal("two", Msg);
+        // After a restart: the event image in its own layer, the focus on an object that is no UI.
+        Boot(vnml);
+        Run("click Load", "wait 1", "click SaveSlot1", "wait 1");
+        Assert.Contains("EventCg2: EventCG/cg01b", Show());
+        Assert.NotNull(GameObject.Find("TutorialGuide"));
     }
 }

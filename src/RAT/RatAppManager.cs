@@ -268,7 +268,8 @@ namespace RAT
 
 		void OnDestroy()
 		{
-			instance = null;
+			if (instance == this)
+				instance = null;
 		}
 
 		/// <summary>
@@ -835,13 +836,17 @@ namespace RAT
 
 		private void StartNextMenu(MenuType _nextMenu)
 		{
-			if (_nextMenu == MenuType.Back)
+			bool is_back = (_nextMenu == MenuType.Back);
+			if (is_back)
 			{
+				if (prevMenu == MenuType.None)
+					return;
 				_nextMenu = prevMenu;
-				prevMenu = MenuType.None;
 			}
 
 			EndCurrentMenu();
+			if (is_back)
+				prevMenu = MenuType.None;
 			currentMenu = _nextMenu;
 			switch (currentMenu)
 			{

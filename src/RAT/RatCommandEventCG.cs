@@ -86,7 +86,7 @@ namespace RAT
                 }
             }
 
-            LoadTexture(_player);
+            LoadTexture(_player, argSabun.value);
             return true;
         }
 
@@ -152,13 +152,14 @@ namespace RAT
         public override bool Save(VnmlPlayer _player, BinaryWriter _writer)
         {
             _writer.Write(currentEventName);
+            _writer.Write(argSabun.value);
             return true;
         }
 
         public override bool Load(VnmlPlayer _player, BinaryReader _reader, int version)
         {
             currentEventName = _reader.ReadString();
-            LoadTexture(_player);
+            LoadTexture(_player, version >= 2 ? _reader.ReadInt32() : argSabun.value);
 
             return true;
         }
@@ -206,7 +207,7 @@ namespace RAT
             return true;
         }
 
-        private void LoadTexture(VnmlPlayer _player)
+        private void LoadTexture(VnmlPlayer _player, int _sabun)
         {
 
             if (eventImage == null && eventImage2 == null && eventImage3 == null && eventImage4 == null) return;
@@ -232,17 +233,17 @@ namespace RAT
 
             _player.ResourceLoad<Sprite>("EventCG/" + currentEventName, (_sprite) =>
             {
-                if (argSabun.value == 4)
+                if (_sabun == 4)
                 {
                     eventImage4.sprite = _sprite;
                     eventImage4.gameObject.SetActive(true);
                 }
-                else if(argSabun.value == 3)
+                else if(_sabun == 3)
                 {
                     eventImage3.sprite = _sprite;
                     eventImage3.gameObject.SetActive(true);
                 }
-                else if (argSabun.value == 2)
+                else if (_sabun == 2)
                 {
                     eventImage2.sprite = _sprite;
                     eventImage2.gameObject.SetActive(true);

@@ -156,11 +156,14 @@ namespace RAT
                     GameObject obj = GameObject.Find(focusObjPath);
                     if (obj == null)
                     {
-                        VnmlLocale.LogError("RatCommandErrorObjectNotFound", argPath.value);
+                        VnmlLocale.LogError("RatCommandErrorObjectNotFound", focusObjPath);
                         return false;
                     }
 
-                    guide.FocusStart(obj);
+                    if (obj.GetComponent<RectTransform>() != null)
+                        guide.FocusStart(obj);
+                    else
+                        guide.FocusStartScreen(RectTransformUtility.WorldToScreenPoint(Camera.main, obj.transform.position), focusArea);
                 }
                 else
                 {

@@ -97,11 +97,11 @@ namespace RAT
                     _parser.LogError("RatCommandErrorDuplicateMemoryNo", argNo.value);
                     return false;
                 }
-            }
 
-            MemoryData memData = new MemoryData();
-            memData.no = argNo.value;
-            memories.Add(memData);
+                MemoryData memData = new MemoryData();
+                memData.no = argNo.value;
+                memories.Add(memData);
+            }
 
             return base.Parse(_parser);
         }

@@ -83,7 +83,7 @@ namespace RAT
             }
             if (achievementRateText != null){
                 achievementRateText.text =
-                    string.Format("{0}%", (int)((float)open / max * 100.0f));
+                    string.Format("{0}%", max == 0 ? 0 : (int)((float)open / max * 100.0f));
             }
         }
 

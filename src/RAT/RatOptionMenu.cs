@@ -75,6 +75,10 @@ namespace RAT
                 stageClear001Toggle.isOn = ratPlayer.stageClear001;
             }
 
+            memberSibiraButton.onClick.RemoveListener(OnButtonClickMemberSibira);
+            memberSuteraButton.onClick.RemoveListener(OnButtonClickMemberSutera);
+            waitSibiraButton.onClick.RemoveListener(OnButtonClickWaitSibira);
+            waitSuteraButton.onClick.RemoveListener(OnButtonClickWaitSutera);
             memberSibiraButton.onClick.AddListener(OnButtonClickMemberSibira);
             memberSuteraButton.onClick.AddListener(OnButtonClickMemberSutera);
             waitSibiraButton.onClick.AddListener(OnButtonClickWaitSibira);

@@ -544,12 +544,14 @@ namespace RAT
         public void LoadRuntimeScript(string _runtimeScriptFileName, Action _onComplete)
         {
             var web_req = UnityWebRequest.Get(Application.streamingAssetsPath + _runtimeScriptFileName);
+            web_req.SendWebRequest();
             StartCoroutine(LoadWait(web_req, _onComplete));
         }
 
         private IEnumerator LoadWait(UnityWebRequest _web_req, Action _onComplete)
         {
             yield return new WaitWhile(() => { return !_web_req.isDone; });
+            _web_req.Dispose();
 
             Initialize();
 

@@ -32,6 +32,12 @@ namespace RAT
                 defaultSprite = thumbnailImage.sprite;
             }
 
+            if (thumbnailImage.sprite != defaultSprite)
+            {
+                Destroy(thumbnailImage.sprite.texture);
+                Destroy(thumbnailImage.sprite);
+            }
+
             if (File.Exists(_thumbnailFilePath))
             {
                 var texture = new Texture2D(2, 2);

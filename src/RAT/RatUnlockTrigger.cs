@@ -15,7 +15,7 @@ namespace RAT
         public GameObject[] showObjects;
         public string enabledFlagName;
 
-        private const string UnlockFlagName = "__UnlockId{0}{1}__";
+        private const string UnlockFlagName = "__UnlockId{0}_{1}__";
         public string GetFlagName()
         {
             int scene = SceneManager.GetActiveScene().buildIndex;

@@ -249,8 +249,8 @@ public static class TitleScene
         Host.Set(menu, "thumbnailImages", Thumbnails("MemoryThumb", t));
         Ui.Button("MemoryPrev", t, 200, 70, 160, 50, "Prev", menu.OnGotoPrevPage);
         Ui.Button("MemoryNext", t, 1080, 70, 160, 50, "Next", menu.OnGotoNextPage);
-        // Memory mode opens from the title only; after a played memory RatAppManager's "back" is
-        // the novel, so this back button returns to the title.
+        // Memory mode opens from the title only; after a played memory RatAppManager has no
+        // "back" left, so this back button returns to the title.
         Ui.Button("MemoryBack", t, 640, 70, 160, 50, "Back", _app.ReturnToTitleMenu);
         root.SetActive(false);
         return menu;

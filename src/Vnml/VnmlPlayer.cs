@@ -449,8 +449,8 @@ namespace Vnml
 
         #region privates
 
-        /// <summary>セーブデータの版</summary>
-        private const int SaveDataVersion = 1;
+        /// <summary>セーブデータの版（2 から EventCG がレイヤーも持つ）</summary>
+        private const int SaveDataVersion = 2;
 
         /// <summary>オートモードの待ち時間（秒、autoPageWaitScale 倍）</summary>
         private const float AutoPageWaitBase = 1f;

@@ -914,7 +914,8 @@ namespace UnityEngine
         {
             if (Object.IsNull(_obj)) return;
             if (_obj is GameObject go) DestroyTree(go);
-            else DestroyComponent((Component)_obj);
+            else if (_obj is Component c) DestroyComponent(c);
+            else _obj.destroyed = true;
         }
 
         private static void DestroyTree(GameObject _go)

@@ -88,7 +88,9 @@ namespace UnityEngine
     {
         internal Sprite() { }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite() { texture = texture }; }
     }
 
     public class Material : Object
@@ -559,11 +561,15 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    /// <summary>A request that is done at once (nothing is read).</summary>
-    public class UnityWebRequest
+    /// <summary>A request that is done once it is sent (nothing is read).</summary>
+    public class UnityWebRequest : IDisposable
     {
-        public bool isDone { get { return true; } }
+        public bool isDone { get; private set; }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(); }
+
+        public void SendWebRequest() { isDone = true; }
+
+        public void Dispose() { }
     }
 }

@@ -19,6 +19,7 @@ namespace UnityEngine.Events
     public class UnityEvent : EventListeners
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
         public void Invoke()
         {
