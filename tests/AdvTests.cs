@@ -58,6 +58,7 @@ public class AdvTests : PlayTest
         Assert.Equal("1/10", TextOf("SavePage"));
         // A save there loads back at the save point after a restart.
         Run("click SaveSlot1", "click SaveBack", "wait 1");
+        Assert.False(Shown("SaveLoadMenu"));
         Boot();
         Run("click Load", "wait 1", "click SaveSlot1", "wait 2");
         Assert.Equal(Find<Transform>("SavePoint1").position, Find<Transform>("Player").position);

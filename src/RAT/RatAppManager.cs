@@ -839,14 +839,14 @@ namespace RAT
 			bool is_back = (_nextMenu == MenuType.Back);
 			if (is_back)
 			{
-				if (prevMenu == MenuType.None)
+				if (prevMenu == MenuType.Back)
 					return;
 				_nextMenu = prevMenu;
 			}
 
 			EndCurrentMenu();
 			if (is_back)
-				prevMenu = MenuType.None;
+				prevMenu = MenuType.Back;
 			currentMenu = _nextMenu;
 			switch (currentMenu)
 			{
