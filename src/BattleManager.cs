@@ -129,7 +129,7 @@ public class BattleManager : MonoBehaviour
     {
         Unit target = null;
         // Compares Distance values as returned. The MaxValue start means any candidate beats it.
-        float minSqrDist = float.MaxValue;
+        float minDist = float.MaxValue;
 
         foreach (var targetCandidate in sortieUnits)
         {
@@ -164,10 +164,10 @@ public class BattleManager : MonoBehaviour
             }
 
             float dist = unit.Distance(targetCandidate);
-            if (dist < minSqrDist)
+            if (dist < minDist)
             {
                 target = targetCandidate;
-                minSqrDist = dist;
+                minDist = dist;
             }
         }
 
@@ -184,7 +184,7 @@ public class BattleManager : MonoBehaviour
         switch (currentState)
         {
             case GameState.Prologue: PrologueUpdate(); break;
-            case GameState.Initialize: IntializeUpdate(); break;
+            case GameState.Initialize: InitializeUpdate(); break;
             case GameState.BattleStart: BattleStartUpdate(); break;
             case GameState.BattleMain: BattleMainUpdate(); break;
             case GameState.Epilogue: EpilogueUpdate(); break;
@@ -326,7 +326,7 @@ public class BattleManager : MonoBehaviour
         currentState = GameState.Initialize;
     }
 
-    void IntializeUpdate()
+    void InitializeUpdate()
     {
         //演出再生中を待つ
         if (RatAppManager.IsPlaying())

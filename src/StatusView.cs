@@ -21,9 +21,9 @@ public class StatusView : MonoBehaviour
     [SerializeField] Button viewUnitSkillButton;
     [SerializeField] Text viewSkillButton;
     Sprite sprite;
-    GameObject goSkillBottom;
-    GameObject goMarchBottom;
-    GameObject goRankBottom;
+    GameObject goSkillButton;
+    GameObject goMarchButton;
+    GameObject goRankButton;
 
     // 現在表示中のユニット
     Unit viewUnit;
@@ -71,19 +71,19 @@ public class StatusView : MonoBehaviour
     {
         viewUnit = unit;
 
-        goSkillBottom = transform.Find( "ButtonSkill" ).gameObject;
-        goMarchBottom = transform.Find( "ButtonMarch" ).gameObject;
-        goRankBottom = transform.Find( "ButtonDual" ).gameObject;
+        goSkillButton = transform.Find( "ButtonSkill" ).gameObject;
+        goMarchButton = transform.Find( "ButtonMarch" ).gameObject;
+        goRankButton = transform.Find( "ButtonDual" ).gameObject;
         if( unit.group == Unit.GroupType.Enemy )
         {
-            goSkillBottom.SetActive(false);
-            goMarchBottom.SetActive(false);
-            goRankBottom.SetActive(false);
+            goSkillButton.SetActive(false);
+            goMarchButton.SetActive(false);
+            goRankButton.SetActive(false);
         } else
         {
-            goSkillBottom.SetActive(true);
-            goRankBottom.SetActive(true);
-            goMarchBottom.SetActive(true);
+            goSkillButton.SetActive(true);
+            goRankButton.SetActive(true);
+            goMarchButton.SetActive(true);
         }
     }
 

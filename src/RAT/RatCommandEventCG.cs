@@ -188,10 +188,10 @@ namespace RAT
             for(int i = 0; i < count; ++i)
             {
                 int album = _reader.ReadInt32();
-                int count2 = _reader.ReadInt32();
+                int dataCount = _reader.ReadInt32();
                 List<AlbumData> list = null;
                 if (albums.ContainsKey(album) == true) list = albums[album];
-                for (int j = 0; j < count2; ++j)
+                for (int j = 0; j < dataCount; ++j)
                 {
                     int diff_no = _reader.ReadInt32();
                     bool diff_isOpen = _reader.ReadBoolean();

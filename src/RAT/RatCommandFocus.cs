@@ -71,7 +71,7 @@ namespace RAT
                     }
                     else
                     {
-                        Vector2 temp = RectTransformUtility.WorldToScreenPoint(Camera.main, obj.transform.position);
+                        Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(Camera.main, obj.transform.position);
                         focusArea.x = 0f;
                         focusArea.y = 0f;
                         focusArea.width = 0f;
@@ -84,7 +84,7 @@ namespace RAT
                         if (argShow.isOmit == false)
                         {
                             isShow = true;
-                            guide.FocusStartScreen(temp, focusArea);
+                            guide.FocusStartScreen(screenPos, focusArea);
                         }
                     }
                 }

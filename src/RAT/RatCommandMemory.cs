@@ -55,10 +55,10 @@ namespace RAT
 
         public override bool Invoke(VnmlPlayer _player)
         {
-            VnmlRuntimeScript.Command commnad = _player.currentCommand;
+            VnmlRuntimeScript.Command command = _player.currentCommand;
             if(argEnd.isOmit == true)
             {
-                MemoryData memoryData = memories.Find(a => a.command == commnad);
+                MemoryData memoryData = memories.Find(a => a.command == command);
                 if (memoryData != null)
                 {
                     memoryData.isOpen = true;

@@ -19,7 +19,7 @@ namespace RAT
         private RatPlayer ratPlayer;
         private List<RatCommandMemory.MemoryData> memoryList;
         private int pageMax;
-        private List<Sprite> defaultthumbnailSprits;
+        private List<Sprite> defaultThumbnailSprites;
         private bool isPlaying;
 
         public void StartMemoryMode()
@@ -47,9 +47,9 @@ namespace RAT
                 }
             }
 
-            if (defaultthumbnailSprits == null)
+            if (defaultThumbnailSprites == null)
             {
-                defaultthumbnailSprits = thumbnailImages.ConvertAll(a => a.GetComponent<Image>().sprite);
+                defaultThumbnailSprites = thumbnailImages.ConvertAll(a => a.GetComponent<Image>().sprite);
             }
 
             for (int i = 0; i < thumbnailImages.Count; ++i)
@@ -113,10 +113,10 @@ namespace RAT
         private void CreateThumbnail(int _slotIndex)
         {
             var slotIndex = _slotIndex % thumbnailImages.Count;
-            var furigana = thumbnailImages[slotIndex];
+            var thumbnailImage = thumbnailImages[slotIndex];
             if (_slotIndex >= memoryList.Count)
             {
-                furigana.SetActive(false);
+                thumbnailImage.SetActive(false);
                 return;
             }
             var data = memoryList[_slotIndex];
@@ -124,11 +124,11 @@ namespace RAT
             {
                 ratPlayer.player.ResourceLoad<Sprite>("Thumbnail/" + data.thumbnail,
                     (Sprite sprite) => {
-                        SetThumbnail(data, furigana, sprite);
+                        SetThumbnail(data, thumbnailImage, sprite);
                 });
             }
             else {
-                SetThumbnail(null, furigana, defaultthumbnailSprits[slotIndex]);
+                SetThumbnail(null, thumbnailImage, defaultThumbnailSprites[slotIndex]);
             }
         }
 

@@ -84,7 +84,7 @@ namespace RAT
             waitSibiraButton.onClick.AddListener(OnButtonClickWaitSibira);
             waitSuteraButton.onClick.AddListener(OnButtonClickWaitSutera);
 
-            menberInitalize();
+            memberInitialize();
 
             if (pageBreakStopVoiceToggle != null)
             {
@@ -136,7 +136,7 @@ namespace RAT
             gameObject.SetActive(false);
         }
 
-        private void menberInitalize()
+        private void memberInitialize()
         {
             memberSibiraButton.gameObject.SetActive(ratPlayer.memberSibira);
             memberSuteraButton.gameObject.SetActive(ratPlayer.memberSutera);
@@ -149,25 +149,25 @@ namespace RAT
         private void OnButtonClickMemberSibira()
         {
             ratPlayer.memberSibira = false;
-            menberInitalize();
+            memberInitialize();
         }
 
         private void OnButtonClickMemberSutera()
         {
             ratPlayer.memberSutera = false;
-            menberInitalize();
+            memberInitialize();
         }
 
         private void OnButtonClickWaitSibira()
         {
             ratPlayer.memberSibira = true;
-            menberInitalize();
+            memberInitialize();
         }
 
         private void OnButtonClickWaitSutera()
         {
             ratPlayer.memberSutera = true;
-            menberInitalize();
+            memberInitialize();
         }
 
         public void OnCloseButtonClick()

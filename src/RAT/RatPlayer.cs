@@ -300,7 +300,7 @@ namespace RAT
         /// </summary>
         public void WriteGlobalSaveData()
         {
-            var data = player.CreateGlobalSaveData(WriteAdditionalGloalSaveData);
+            var data = player.CreateGlobalSaveData(WriteAdditionalGlobalSaveData);
             if ( onWriteGlobalSaveData != null ) { onWriteGlobalSaveData(data, GlobalSaveFileName); return; }
 
             File.WriteAllBytes(Path.Combine(GetSavePath(),GlobalSaveFileName), data);
@@ -308,7 +308,7 @@ namespace RAT
         }
 
         /// <summary>追加のグローバルセーブデータ記録処理</summary>
-        private void WriteAdditionalGloalSaveData(BinaryWriter _bw)
+        private void WriteAdditionalGlobalSaveData(BinaryWriter _bw)
         {
             // ステージクリアフラグ
             _bw.Write(stageClear001);
@@ -437,7 +437,7 @@ namespace RAT
             player.onUpdateText = OnUpdateText;
             player.onUpdateTeller = OnUpdateTeller;
             player.onCreateChoice = OnCreateChoice;
-            player.onClearChoices = OnClearChoces;
+            player.onClearChoices = OnClearChoices;
             
             // プレイヤーの設定
             player.Setup(ratEngine.vnmlEngine);
@@ -939,7 +939,7 @@ namespace RAT
         }
 
         /// <summary>選択肢の削除コールバック</summary>
-        private void OnClearChoces()
+        private void OnClearChoices()
         {
             foreach ( var item in choiceItems ) Destroy(item);
             choiceItems.Clear();
