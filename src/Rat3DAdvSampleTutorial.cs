@@ -9,15 +9,12 @@ public class Rat3DAdvSampleTutorial : MonoBehaviour
     {
         if (!isShow)
         {
-            if (!isShow)
+            if (RatAppManager.IsInitialized() && RatAppManager.IsUnreadTutorial("TutorialGameStart"))
             {
-                if (RatAppManager.IsInitialized() && RatAppManager.IsUnreadTutorial("TutorialGameStart"))
-                {
-                    RatAppManager.PlayTutorial("TutorialGameStart", null);
-                    // The flag is set only once the tutorial starts, so the checks keep polling
-                    // until the manager is ready, and it then plays at most once per component.
-                    isShow = true;
-                }
+                RatAppManager.PlayTutorial("TutorialGameStart", null);
+                // The flag is set only once the tutorial starts, so the checks keep polling
+                // until the manager is ready, and it then plays at most once per component.
+                isShow = true;
             }
         }
     }

@@ -38,9 +38,7 @@ namespace RAT
 
         public List<MemoryData> GetMemoryList()
         {
-            List<MemoryData> list = new List<MemoryData>(memories);
-            list = list.OrderBy(a => a.no).ToList();
-            return list;
+            return memories.OrderBy(a => a.no).ToList();
         }
 
         public override string GetCommandName()
