@@ -17,7 +17,7 @@ public class AdvTests : PlayTest
     }
 
     [Fact]
-    public void Job23Tutorial()
+    public void Tutorial()
     {
         Boot();
         Run("click Start", "wait 2");
@@ -41,7 +41,7 @@ public class AdvTests : PlayTest
     }
 
     [Fact]
-    public void Job24AdventureScene()
+    public void AdventureScene()
     {
         Boot();
         StartAdventure();

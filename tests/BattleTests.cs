@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Battle jobs 1-15 of jobs.md through the stage scenes, and the rules they rest on.</summary>
+/// <summary>Battles through the stage scenes, and the rules they rest on.</summary>
 public class BattleTests : GameTest
 {
     static RatPlayer P => RatAppManager.GetPlayer();
@@ -46,7 +46,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job01StartStage()
+    public void StartStage()
     {
         Boot();
         Run("click Stage001", "wait 2");
@@ -71,7 +71,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job02SortieByDrag()
+    public void SortieByDrag()
     {
         StartBattle(9);
         Run("drag SortieSibira 900 400", "wait 0.1");
@@ -90,7 +90,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job03SortieByClick()
+    public void SortieByClick()
     {
         StartBattle(1);
         Assert.Contains("SortieSibira: interactable", Show());
@@ -102,7 +102,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job04MoveHeroByDrag()
+    public void MoveHeroByDrag()
     {
         StartBattle(1);
         Run("drag SortieSibira 300 400", "wait 0.1", "drag UnitSibira(Clone) 500 300");
@@ -115,7 +115,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job05AutomaticCombat()
+    public void AutomaticCombat()
     {
         StartBattle(1);
         Run("click SortieSibira");
@@ -131,7 +131,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job06EnemyFortsProduce()
+    public void EnemyFortsProduce()
     {
         StartBattle(1);
         Unit fort = Find<Unit>("EnemyFort1");
@@ -143,7 +143,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job07StatusPanel()
+    public void StatusPanel()
     {
         StartBattle(1);
         Run("click SortieSibira", "wait 3.5", "click UnitSibira(Clone)", "wait 0.1");
@@ -168,7 +168,7 @@ public class BattleTests : GameTest
     static string Stats(Unit _u) => string.Format("{0:0.##} {1:0.##} {2} {3} {4:0.##} {5}", _u.attack, _u.defense, _u.attackDistance, _u.moveSpeed, _u.actionInterval, _u.steruss);
 
     [Fact]
-    public void Job08HeroSkills()
+    public void HeroSkills()
     {
         // Stage15 at difficulty 0: the fort, the six heroes and both final forms each use their skill from the status panel.
         StartBattle(15, 0);
@@ -201,7 +201,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job09AutoAndAllSkills()
+    public void AutoAndAllSkills()
     {
         StartBattle(1);
         Run("click SortieSibira", "click AllSkillButton");
@@ -217,7 +217,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job10GameSpeed()
+    public void GameSpeed()
     {
         StartBattle(1);
         Run("click SortieSibira", "click SpeedButton");
@@ -233,7 +233,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job11GiveUp()
+    public void GiveUp()
     {
         StartBattle(1);
         Run("click ReturnButton", "wait 0.1");
@@ -247,7 +247,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job12Hud()
+    public void Hud()
     {
         StartBattle(1);
         Assert.Equal("ライフ：10", TextOf("LifeView/Text"));
@@ -261,7 +261,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job13Win()
+    public void Win()
     {
         Boot();
         Run("click Stage001", "wait 2", "click NovelSkip", "wait 5", "click Choice1", "wait 3", "click SortieSibira");
@@ -278,7 +278,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job14Lose()
+    public void Lose()
     {
         // The hardest difficulty: Sibira and Totono fall, then the fort.
         StartBattle(1, 1);
@@ -293,7 +293,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job15StoryOnlyStage()
+    public void StoryOnlyStage()
     {
         Boot();
         Run("click Stage008", "wait 2");

@@ -35,7 +35,7 @@ public abstract class PlayTest : GameTest
 public class NovelTests : PlayTest
 {
     [Fact]
-    public void Job16TitleMenu()
+    public void TitleMenu()
     {
         // End quits: the input after it is not run.
         Host.Reset();
@@ -63,7 +63,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job17ReadTheStory()
+    public void ReadTheStory()
     {
         const string first = "塔の魔物が動き出しました。出陣します！";
         Boot();
@@ -87,7 +87,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job18ScriptCommands()
+    public void ScriptCommands()
     {
         Boot();
         Run("click Stage001", "wait 1");
@@ -134,7 +134,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job19SaveAndLoad()
+    public void SaveAndLoad()
     {
         Boot();
         Run("click Stage001", "wait 1", "click NovelSave", "wait 1", "click SaveSlot1");
@@ -164,7 +164,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job20Options()
+    public void Options()
     {
         Boot();
         Run("click Option", "wait 1", "set OptWindowAlpha 0.5", "set OptBgmVolume 0.3", "set OptTextSpeed 0.1",
@@ -186,7 +186,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job21MemoryMode()
+    public void MemoryMode()
     {
         Boot();
         Run("click Memory", "wait 1");
@@ -207,7 +207,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job22AlbumMode()
+    public void AlbumMode()
     {
         Boot();
         PlayStage8();
@@ -222,7 +222,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job25GlobalSaveData()
+    public void GlobalSaveData()
     {
         Boot();
         Run("click Option", "wait 1", "click OptReadColor", "click OptionClose", "wait 1.5");
@@ -237,7 +237,7 @@ public class NovelTests : PlayTest
     }
 
     [Fact]
-    public void Job27WindowSizeOnStart()
+    public void WindowSizeOnStart()
     {
         Host.Reset();
         Program.Setup();

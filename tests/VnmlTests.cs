@@ -44,7 +44,7 @@ public class VnmlTests : PlayTest
     }
 
     [Fact]
-    public void Job26BuildWithPluginHooks()
+    public void BuildWithPluginHooks()
     {
         string vnml = Vnml("<Hello/><Text>hi</Text><End/>");
         Assert.Contains("Hello", Errors(() => Assert.False(Program.Setup(vnml))));
